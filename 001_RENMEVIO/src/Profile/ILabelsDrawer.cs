@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+using ZwSoft.ZwCAD.DatabaseServices;
+
+namespace RENMEVIO.Profile
+{
+    public interface ILabelsDrawer
+    {
+        List<MText> Labels { get; }
+    }
+}

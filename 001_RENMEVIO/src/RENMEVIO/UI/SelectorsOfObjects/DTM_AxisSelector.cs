@@ -1,0 +1,17 @@
+using DTM.UI;
+using RENMEVIO.Services;
+using ZwSoft.ZwCAD.DatabaseServices;
+
+namespace RENMEVIO.UI
+{
+    public class DTM_AxisSelector : DTM_CurveSelector_base
+    {
+        public override string Prompt { get => texts.get("IDS_Select_Axis_prompt"); }
+
+
+        protected override bool IsValidSelected(ObjectId selected)
+        {
+            return (new AxisBuilder()).IsMarked(selected);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RENMEVIO.Services.Descriptions
+{
+    internal interface IDescriptionUpdater
+    {
+        void Update();
+    }
+}

@@ -1,0 +1,9 @@
+using DTM.Model;
+
+namespace RENMEVIO.Services
+{
+    internal interface IDescriptionFinder
+    {
+        IDescription Find();
+    }
+}

@@ -1,0 +1,8 @@
+namespace RENMEVIO.UI
+{
+    public interface IEdgeKindSelector
+    {
+        string Kind { get; }
+        void Ask();
+    }
+}

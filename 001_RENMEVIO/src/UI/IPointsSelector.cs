@@ -1,0 +1,7 @@
+namespace RENMEVIO.UI
+{
+    internal interface IPointsSelector
+    {
+        void Select();
+    }
+}

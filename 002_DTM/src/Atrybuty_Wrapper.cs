@@ -1,0 +1,7 @@
+namespace DTM.UI.Atrybuty_Wrapper
+{
+    public enum ScaleAxis
+    {
+        X, Y
+    }
+}

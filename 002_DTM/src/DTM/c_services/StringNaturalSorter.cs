@@ -1,0 +1,7 @@
+namespace DTM.Services
+{
+    class StringNaturalSorter
+    {
+        
+    }
+}

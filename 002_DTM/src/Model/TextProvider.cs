@@ -1,0 +1,10 @@
+namespace DTM.Model
+{
+    public interface TextProvider
+    {
+        string Text
+        {
+            get; set;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace DTM.Services
+{
+   public class FailedToImportDataEventArgs
+    {
+      public string DataFilePath;
+      public FailedToImportDataEventArgs(string path) {
+         DataFilePath = path; 
+        
+        }
+    }
+}
