@@ -14,7 +14,7 @@ namespace DTM.Services
 		}
 
 
-		public static double FromString(string txt)
+		public static double FromString(this string txt)
 		{
 			txt=txt.Replace(',', '.');
 			double res = double.NaN;

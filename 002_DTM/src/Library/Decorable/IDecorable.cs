@@ -1,0 +1,7 @@
+namespace Library.Decorable
+{
+    public interface IDecorable
+    {
+        void Decorate();
+    }
+}

@@ -1,0 +1,7 @@
+namespace DTM.Model
+{
+    // The value of a template block's attribute, edited as text.
+    public interface IAttributeValue : TextProvider
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using DTM.Model;
+
+namespace DTM.Services
+{
+    public interface ICrossectionsProvider : IDTM_ItemsProvider
+    {
+    }
+}
