@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using ZWLibrary;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.Geometry;
+using RENMEVIO.Model;
 
 namespace RENMEVIO.Services
 {
@@ -37,7 +38,7 @@ namespace RENMEVIO.Services
                 for (double i = 0; i < (axis.EndParam + 0.01); i++)
                 {
                     Point3d pp = axis.GetPointAtParameter(i);
-                    double Km = KmCalculator.GetAt(pp.ToDtmPoint());
+                    double Km = KmCalculator.GetAt(pp.ToDTMPoint());
                     coords.Add(new Point(Km, pp.Z, 0, ""));
                 }
                 return coords;

@@ -105,7 +105,6 @@ namespace RENMEVIO.Services
             }
             else
             {
-                MLeaderStyleImporter importer = new MLeaderStyleImporter(TemplatePath);
                 if (Import(TemplatePath, TemplateStyleName) == ErrorStatus.OK)
                 {
                     return Style.ObjectId;

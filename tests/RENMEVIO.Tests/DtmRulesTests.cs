@@ -65,7 +65,7 @@ namespace RENMEVIO.Tests
         [Fact]
         public void KilometrageAlongACurveIsThe2DLengthUpToTheVertex()
         {
-            var km = new ByCurve2DKilometrage(new Axis(new List<Point> { new Point(0, 0, 0), new Point(3, 4, 100), new Point(3, 10, 0) }));
+            var km = new ByCurve2DKilometrage(new DTM.Model.Axis(new List<Point> { new Point(0, 0, 0), new Point(3, 4, 100), new Point(3, 10, 0) }));
 
             Assert.Equal(5, km.GetAt(new Point(3, 4, 100)), 9);
             Assert.Equal(11, km.EndKm, 9);
@@ -91,7 +91,7 @@ namespace RENMEVIO.Tests
         [Fact]
         public void AttributePlaceholdersAreReplacedByProfileValues()
         {
-            var axis = new Axis(new List<Point> { new Point(0, 0, 0), new Point(1234.4, 0, 0) }) { BaseKilometrage = 1000 };
+            var axis = new DTM.Model.Axis(new List<Point> { new Point(0, 0, 0), new Point(1234.4, 0, 0) }) { BaseKilometrage = 1000 };
             var attributes = new WybraneAtrybuty();
             attributes.Set("SKALA", "1:@XScaleFactor/@YScaleFactor");
             attributes.Set("OPIS", "km @MinWKm - @MaxWKm, poziom @BaseLevel");

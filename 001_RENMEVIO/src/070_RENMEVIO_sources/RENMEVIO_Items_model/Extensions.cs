@@ -8,7 +8,6 @@ using ZwSoft.ZwCAD.Geometry;
 using RENMEVIO.Services;
 using ZwSoft.ZwCAD.Colors;
 
-using RENMEVIO.Visitors;
 
 namespace RENMEVIO.Model
 {

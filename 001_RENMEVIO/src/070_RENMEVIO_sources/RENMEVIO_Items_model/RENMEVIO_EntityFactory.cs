@@ -4,7 +4,6 @@ using ZWLibrary;
 using ZwSoft.ZwCAD.DatabaseServices;
 
 using RENMEVIO.Services;
-using RENMEVIO.Visitors;
 
 namespace RENMEVIO.Model
 {

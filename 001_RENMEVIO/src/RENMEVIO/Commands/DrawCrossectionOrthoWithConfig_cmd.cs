@@ -8,7 +8,6 @@ using ZwSoft.ZwCAD.ApplicationServices;
 
 using INT = ZwSoft.ZwCAD.DatabaseServices.IntegerOptions;
 
-using IO;
 using MR = ZwSoft.ZwCAD.Customization.MacroRoot;
 
 using ZWLibrary;

@@ -11,16 +11,12 @@ using Application = ZwSoft.ZwCAD.ApplicationServices.Core.Application;
 
 using INT = ZwSoft.ZwCAD.DatabaseServices.IntegerOptions;
 
-using IO;
 using MR = ZwSoft.ZwCAD.Customization.MacroRoot;
 
 using ZWLibrary;
 using ZwSoft.ZwCAD.Colors;
 
 using DTM.Model;
-using static DTM.Services.DTMProperties;
-using DTM.Labels;
-using DTM.TIN.LegendServices;
 using System.Reflection.Emit;
 using RENMEVIO.Model;
 using ZwSoft.ZwCAD.Internal.BoundaryRepresentation;
@@ -31,7 +27,6 @@ using RENMEVIO.UI;
 using DTM.Services.Profile;
 using DTM.UI;
 using ZwSoft.ZwCAD.Customization;
-using DTM.Services.Validators;
 
 namespace RENMEVIO.Commands
 {
@@ -145,7 +140,7 @@ namespace RENMEVIO.Commands
                 CommandComplete?.Invoke();
             }
             catch (UserBreakError) { }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ZWPrinter.Print(ex);
             }

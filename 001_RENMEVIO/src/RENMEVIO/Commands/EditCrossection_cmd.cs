@@ -8,7 +8,6 @@ using ZwSoft.ZwCAD.ApplicationServices;
 
 using INT = ZwSoft.ZwCAD.DatabaseServices.IntegerOptions;
 
-using IO;
 using MR = ZwSoft.ZwCAD.Customization.MacroRoot;
 
 using ZWLibrary;
@@ -19,7 +18,6 @@ using ZwSoft.ZwCAD.DatabaseServices;
 using DTM.Services;
 using RENMEVIO.Model;
 using RENMEVIO.Services;
-using static RENMEVIO.Commands.DrawCrossection_cmd;
 
 namespace RENMEVIO.Commands
 {
@@ -29,6 +27,7 @@ namespace RENMEVIO.Commands
 
         protected abstract string AskForCrossectionPrompt { get; }
         protected abstract string InvalidCrossectionSelectedPrompt { get; }
+        protected ZwSoft.ZwCAD.ApplicationServices.Document doc => ZwSoft.ZwCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
 
         protected override void Evaluate()
         {
@@ -48,7 +47,7 @@ namespace RENMEVIO.Commands
                 }
             }
             catch (UserBreakError) { }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ZWPrinter.Print(ex);
             }

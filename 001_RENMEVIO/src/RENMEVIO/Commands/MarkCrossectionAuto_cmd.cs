@@ -63,7 +63,7 @@ namespace RENMEVIO.Commands
                     }
                 }
             }
-            catch(Exception ex)
+            catch(System.Exception ex)
             {
                 ZWPrinter.Print(ex.Message);
             }

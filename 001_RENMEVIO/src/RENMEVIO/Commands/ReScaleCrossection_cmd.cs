@@ -8,7 +8,6 @@ using Application = ZwSoft.ZwCAD.ApplicationServices.Core.Application;
 
 using INT = ZwSoft.ZwCAD.DatabaseServices.IntegerOptions;
 
-using IO;
 using MR = ZwSoft.ZwCAD.Customization.MacroRoot;
 
 using ZWLibrary;
@@ -19,9 +18,7 @@ using ZwSoft.ZwCAD.DatabaseServices;
 using DTM.Services;
 using RENMEVIO.Model;
 using RENMEVIO.Services;
-using static RENMEVIO.Commands.DrawCrossection_cmd;
 using DTM.UI;
-using DTM.Services.BaseDrawerServices.Calculators;
 using DTM.UI.KWordSelector;
 
 namespace RENMEVIO.Commands

@@ -263,10 +263,10 @@ namespace RENMEVIO.UI
         private void ImportTemplate(string path)
         {
             BlockImporter imp = new BlockImporter();
-            ObjectId id;
+            ObjectId id = ObjectId.Null;
             using (Transaction tr = this.tr = db.TransactionManager.StartTransaction())
             {
-                imp.Import(path, db, tr, out id);
+                imp.Import(path, db, tr, ref id);
                 tr.Commit();
             }
         }

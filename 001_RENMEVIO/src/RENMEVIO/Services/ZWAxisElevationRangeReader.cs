@@ -17,7 +17,7 @@ namespace RENMEVIO.Services
             Tr = tr;
         }
 
-        public (double min, double max) Range
+        public (double Min, double Max) Range
         {
             get
             {

@@ -5,6 +5,7 @@ using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.EditorInput;
 using ZwSoft.ZwCAD.Geometry;
 using ZwSoft.ZwCAD.ApplicationServices;
+using Core = ZwSoft.ZwCAD.ApplicationServices.Core;
 using ZwSoft.ZwCAD.Runtime;
 
 namespace RENMEVIO.UI

@@ -2,6 +2,7 @@ using RENMEVIO.Model;
 using RENMEVIO.Services;
 using ZwSoft;
 using ZwSoft.ZwCAD.ApplicationServices;
+using Core = ZwSoft.ZwCAD.ApplicationServices.Core;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.EditorInput;
 using ZwSoft.ZwCAD.Geometry;

@@ -4,6 +4,7 @@ using System.Linq;
 using RENMEVIO.Model;
 using RENMEVIO.Services;
 using ZwSoft.ZwCAD.ApplicationServices;
+using Core = ZwSoft.ZwCAD.ApplicationServices.Core;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.EditorInput;
 using ZwSoft.ZwCAD.Geometry;

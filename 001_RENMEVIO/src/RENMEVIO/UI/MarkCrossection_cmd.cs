@@ -4,7 +4,6 @@ using RENMEVIO.Services;
 using RENMEVIO.Model;
 using DTM.Services;
 using Library;
-using RENMEVIO.Jobs;
 using ZwSoft.ZwCAD.Geometry;
 using ZWLibrary;
 using ZwSoft.ZwCAD.DatabaseServices;

@@ -9,9 +9,7 @@ using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.Geometry;
 
 using ZwLib = ZWLibrary;
-using IPointForCrossing = RENMEVIO.Services.IPointForCrossing;
 using DTM.Services;
-using DrawCrossectionLog = DTM.Profile.DrawProfileLog;
 using ProfileDrawer = RENMEVIO.Profile.ProfileDrawer;
 
 namespace RENMEVIO.Crossections

@@ -4,7 +4,6 @@ using RENMEVIO.Model;
 using RENMEVIO.Profile;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.Geometry;
-using DZim = DTM.Model.DZim;
 using RENMEVIO.Services;
 using Library.Decorable;
 

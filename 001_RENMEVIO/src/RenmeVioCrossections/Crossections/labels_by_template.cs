@@ -4,7 +4,6 @@ using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.Geometry;
 using ZwLib = ZWLibrary;
 using IKilometrageCalculator = DTM.Services.IKilometrageCalculator;
-using IAxisKilometrage = DTM.Services.IAxisKilometrage;
 using IProfileConfig = DTM.Model.IProfileConfig;
 using DTM.Profile;
 using DTM.Services;

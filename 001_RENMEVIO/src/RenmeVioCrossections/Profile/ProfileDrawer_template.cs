@@ -169,7 +169,7 @@ namespace RENMEVIO.Profile
                     var kind = edge.Kind;
                     var config = edgesConfigs.Config(kind);
                     var h = config == null ? "" : config.AsString("HLabel");
-                    ed = new HLabelEdgeDrawer(id, EdgesKilometrage, Definition, Tr, config: this.config, log: this.log, dcfg: EdgeHLabelsCFG, h);
+                    ed = new HLabelEdgeDrawer(id, EdgesKilometrage, Definition, Tr, cfg: this.config, log: this.log, dcfg: EdgeHLabelsCFG, h);
                 }
             }
             if (ed == null)

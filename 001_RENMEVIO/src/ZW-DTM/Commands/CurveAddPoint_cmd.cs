@@ -38,7 +38,7 @@ namespace RENMEVIO.Commands
 				RENMEVIO_Curve c = RENMEVIO_EntityFactory.Create(_CurveSelector.Selected, _tr.Tr, OpenMode.ForWrite) as RENMEVIO_Curve;
 				if (c != null) c.InsertVertex(e);
 			}
-			catch (Exception exception)
+			catch (System.Exception exception)
 			{
 				ZWPrinter.Print(exception.Message);
 			}

@@ -34,7 +34,7 @@ namespace RENMEVIO.Commands
 				base.Evaluate();
 				_CurveSelector.Ask();
 			}
-			catch (Exception e)
+			catch (System.Exception e)
 			{
 				ZWPrinter.Print(e.Message);
 			}

@@ -1,4 +1,5 @@
 using System;
+using Exception = System.Exception;
 using System.IO;
 using System.Windows.Forms;
 using Library;

@@ -8,6 +8,7 @@ using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.EditorInput;
 using ZwSoft.ZwCAD.Runtime;
 using System;
+using Exception = System.Exception;
 using ZWLibrary;
 
 namespace RENMEVIO.Commands

@@ -41,7 +41,7 @@ namespace RENMEVIO.Commands
 			_tr.StartTransaction();
 			ObjectIdCollection selectedPoints = new ObjectIdCollection();
 			PointsOnAxis axisPoints = new PointsOnAxis(polyline, _tr.Tr);
-			Points.AllPoints ap = new Points.AllPoints(_tr.Tr);
+			Services.Points.AllPoints ap = new Services.Points.AllPoints(_tr.Tr);
 			
 			axisPoints.Items.ForEach(i =>
 			{
@@ -121,7 +121,7 @@ namespace RENMEVIO.Commands
 						.Select(kvp => kvp.Key + " " + kvp.Value)
 						.ToList();
 				}
-				catch (Exception e)
+				catch (System.Exception e)
 				{
 					ZWLibrary.ZWPrinter.NewLine();
 					ZWLibrary.ZWPrinter.Print(e.Message);

@@ -3,7 +3,6 @@ using DTM.Profile;
 using DTM.Services;
 using System.Collections.Generic;
 using RENMEVIO.Model;
-using Library.Types;
 using ZWLibrary;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.Geometry;

@@ -24,7 +24,7 @@ namespace DTM.Model
             Item = null;
         }
     }
-    public class ProfileItems : IProfileItems
+    public class ProfileItems : IProfileItems, IEnumerable<IProfileItem>
     {
         private readonly List<IProfileItem> _items = new List<IProfileItem>();
 
@@ -58,5 +58,7 @@ namespace DTM.Model
             }
         }
         public IProfileItem Axis => _items.Count > 0 ? _items[0] : null;
+        public IEnumerator<IProfileItem> GetEnumerator() => _items.GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     } 
 }

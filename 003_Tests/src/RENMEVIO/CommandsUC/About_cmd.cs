@@ -1,7 +1,6 @@
 using System;
 using ZwSoft.ZwCAD.Runtime;
 using ZWLibrary;
-using ZWP = ZWLibrary.ZWJS;
 namespace RENMEVIO.Commands
 {
     public class About_cmd

@@ -3,7 +3,6 @@ using ZwSoft.ZwCAD.Runtime;
 using RENMEVIO.Commands;
 using RENMEVIO.Model;
 using RENMEVIO.UI;
-using RENMEVIO.UI.WinApi;
 using ZWLibrary;
 
 namespace RENMEVIO_Tests.Commands

@@ -5,10 +5,8 @@ using RENMEVIO.Commands;
 using RENMEVIO.Model;
 using RENMEVIO.Services;
 using RENMEVIO.UI;
-using RENMEVIO.UI.WinApi;
 using ZWLibrary;
 
-using ZWP = ZWLibrary.ZWJS;
 
 namespace RENMEVIO_Tests.Commands
 {

@@ -1,5 +1,4 @@
 using RENMEVIO.Commands.SubCommands;
-using RENMEVIO.Windows;
 using ZwSoft.ZwCAD.EditorInput;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.ApplicationServices.Core;

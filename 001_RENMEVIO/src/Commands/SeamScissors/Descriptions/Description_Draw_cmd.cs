@@ -7,7 +7,6 @@ using ZWLibrary;
 using RENMEVIO.Model;
 using RENMEVIO.Services;
 using RENMEVIO.Services.ZWCAD;
-using RENMEVIO.Windows;
 
 namespace RENMEVIO.Commands
 {
@@ -23,7 +22,7 @@ namespace RENMEVIO.Commands
         }
 
         protected Description_Draw_cmd()
-            : base(layerProvider: new NoConfigLayerProvider())
+            : base(new NoConfigLayerProvider())
         {
             this.PointSelected += this.CreateDescription;
             this.ItemCreated += this.FormatDescription;

@@ -1,5 +1,4 @@
 using System.Linq;
-using RENMEVIO.Windows;
 using ZwSoft.ZwCAD.EditorInput;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.ApplicationServices.Core;

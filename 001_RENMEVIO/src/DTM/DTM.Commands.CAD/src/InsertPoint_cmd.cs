@@ -38,7 +38,7 @@ namespace RENMEVIO.Commands
                 IPointsRepo pointsRepo = new PointsRepo();
                 ImportPoints_draw_cfg drwcfg = new ImportPoints_draw_cfg();
                 drwcfg.Point_Template = PointTemplate;
-                drwcfg.PointSize = Mem.size;
+                drwcfg.PointSize = (double)Mem.size;
 
                 ImportPointsLog pil = new ImportPointsLog( new Logger_Command() );
 

@@ -9,7 +9,6 @@ using ZWLibrary.Decorators;
 
 using DTM.Model;
 using DTM.Services;
-using DTM.Limits;
 using DTM.Profile;
 
 using RENMEVIO.Model;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Library.Values;
 using ZwSoft.ZwCAD.Runtime;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.Geometry;

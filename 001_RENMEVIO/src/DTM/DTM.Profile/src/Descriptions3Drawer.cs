@@ -11,7 +11,6 @@ using ZWLibrary.Decorators;
 
 using DTM.Model;
 using DTM.Services;
-using DTM.Limits;
 using DTM.Profile;
 
 using RENMEVIO.Model;
@@ -28,7 +27,7 @@ namespace RENMEVIO.Profile
         protected IAxis axis;
 
         public Descriptions3Drawer(IDescriptionsProvider descriptions, IKilometrageCalculator kmCalculator, BlockTableRecord def, Transaction t, IProfileConfig cfg, 
-            DrawProfileLog log, Config dcfg) 
+            DrawProfileLog log, Config dcfg = null) 
             : base(ObjectId.Null, def, t, kmCalculator, cfg, 0, log, dcfg)
         {
             this.descriptions = descriptions; 

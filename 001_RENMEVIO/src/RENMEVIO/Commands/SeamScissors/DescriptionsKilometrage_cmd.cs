@@ -1,4 +1,5 @@
 using System;
+using Exception = System.Exception;
 using DTM.Model;
 using RENMEVIO.Commands.SubCommands;
 using ZwSoft.ZwCAD.ApplicationServices.Core;
@@ -7,7 +8,6 @@ using ZwSoft.ZwCAD.EditorInput;
 using ZwSoft.ZwCAD.Runtime;
 using ZWLibrary;
 using RENMEVIO.Model;
-using RENMEVIO.Windows;
 using RENMEVIO.Services;
 
 namespace RENMEVIO.Commands
@@ -73,7 +73,7 @@ namespace RENMEVIO.Commands
                         var label = (new KilometrageLabelAtPoint(
                             ax,
                             descr.Position,
-                            round:1
+                            viewScale:1
                             )).Text;
                         descr.Text = descr.Text + " km " + label;
                     }

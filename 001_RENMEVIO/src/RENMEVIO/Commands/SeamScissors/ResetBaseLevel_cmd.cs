@@ -3,7 +3,6 @@ using ZwSoft.ZwCAD.Geometry;
 using RENMEVIO.Commands.SubCommands;
 using RENMEVIO.Model;
 using RENMEVIO.Services.ZWCAD;
-using RENMEVIO.Windows;
 using DTM.Model;
 using ZwSoft.ZwCAD.ApplicationServices.Core;
 using ZwSoft.ZwCAD.Runtime;

@@ -1,6 +1,7 @@
 using DTM.UI;
 using Library;
 using ZwSoft.ZwCAD.ApplicationServices;
+using Core = ZwSoft.ZwCAD.ApplicationServices.Core;
 
 namespace RENMEVIO.UI
 {

@@ -1,6 +1,7 @@
 using DTM.UI;
 using RENMEVIO.Services;
 using ZwSoft.ZwCAD.ApplicationServices;
+using Core = ZwSoft.ZwCAD.ApplicationServices.Core;
 
 namespace RENMEVIO.UI
 {

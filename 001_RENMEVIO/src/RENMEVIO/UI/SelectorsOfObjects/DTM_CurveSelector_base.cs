@@ -5,6 +5,7 @@ using System;
 using RENMEVIO.Model;
 using RENMEVIO.UI;
 using ZwSoft.ZwCAD.ApplicationServices;
+using Core = ZwSoft.ZwCAD.ApplicationServices.Core;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.EditorInput;
 

@@ -16,7 +16,7 @@ namespace RENMEVIO.Model
         {
         }
 
-        public RENMEVIO_Axis(ObjectId id, Transaction tr, OpenMode mode) : base(id, tr, mode)
+        public RENMEVIO_Axis(ObjectId id, Transaction tr, OpenMode mode = OpenMode.ForRead) : base(id, tr, mode)
         { }
 
         public Polyline3d Axis

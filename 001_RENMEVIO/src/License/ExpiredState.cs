@@ -1,0 +1,8 @@
+namespace License
+{
+    /// <summary>the licence has ended</summary>
+    public class ExpiredState : LicenseStateComponent
+    {
+        public override bool IsActive => false;
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using ZwSoft.ZwCAD.DatabaseServices;
+
+namespace ZWLibrary
+{
+    // The block table of the working drawing. Reads go through the transaction in progress (the top one),
+    // or through a short transaction of their own when none is open.
+    public static class Blocks
+    {
+        public static bool Has(string blockName) =>
+            !string.IsNullOrEmpty(blockName) && Read(tr => Table(tr).Has(blockName));
+
+        // the block definition named so, open for read in the transaction in progress; null if there is none
+        public static BlockTableRecord ByName(string name) => Read(tr => ByName(name, tr));
+
+        public static BlockTableRecord ByName(string name, Transaction tr)
+        {
+            if (string.IsNullOrEmpty(name))
+                return null;
+            var table = Table(tr);
+            return table.Has(name) ? tr.GetObject(table[name], OpenMode.ForRead) as BlockTableRecord : null;
+        }
+
+        // the space new entities go to (model space, or the current layout)
+        public static ObjectId ActiveSpace() => db.CurrentSpaceId;
+
+        public static ObjectId ModelSpace(Transaction tr) => Table(tr)[BlockTableRecord.ModelSpace];
+
+        private static BlockTable Table(Transaction tr) => (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead);
+
+        private static T Read<T>(Func<Transaction, T> read)
+        {
+            var top = db.TransactionManager.TopTransaction;
+            if (top != null)
+                return read(top);
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var result = read(tr);
+                tr.Commit();
+                return result;
+            }
+        }
+
+        private static Database db => HostApplicationServices.WorkingDatabase;
+    }
+}

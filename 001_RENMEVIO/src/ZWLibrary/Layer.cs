@@ -1,0 +1,36 @@
+using ZwSoft.ZwCAD.DatabaseServices;
+
+namespace ZWLibrary
+{
+    // One layer of the working database.
+    public static class Layer
+    {
+        // The layer, created if missing, open for write in the current (top) transaction so that the caller can set
+        // its properties; with no transaction running, it is created in a transaction of its own.
+        public static LayerTableRecord GetOrCreate(string name)
+        {
+            var db = HostApplicationServices.WorkingDatabase;
+            var top = db.TransactionManager.TopTransaction;
+            if (top != null) return GetOrCreate(name, db, top);
+
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var layer = GetOrCreate(name, db, tr);
+                tr.Commit();
+                return layer;
+            }
+        }
+
+        private static LayerTableRecord GetOrCreate(string name, Database db, Transaction tr)
+        {
+            var table = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
+            if (table.Has(name)) return (LayerTableRecord)tr.GetObject(table[name], OpenMode.ForWrite);
+
+            table.UpgradeOpen();
+            var layer = new LayerTableRecord { Name = name };
+            table.Add(layer);
+            tr.AddNewlyCreatedDBObject(layer, true);
+            return layer;
+        }
+    }
+}
