@@ -1005,7 +1005,9 @@ namespace ZwSoft.ZwCAD.EditorInput
             {
                 return Enumerable.Empty<Entity>();
             }
-            return Candidates(db).Where(e => CrossesPolygon(Outline(e), polygon, p => InsidePolygon(p, polygon)));
+            // Touching the boundary counts as crossing, as for the crossing window.
+            return Candidates(db).Where(e => CrossesPolygon(Outline(e), polygon, p => InsidePolygon(p, polygon)
+                || polygon.Where((q, j) => DistanceToSegment(p, q, polygon[(j + 1) % polygon.Count]) < 1e-9).Any()));
         }
 
         private static bool CrossesPolygon(IList<Point3d> outline, IList<Point3d> polygon, Func<Point3d, bool> inside)
