@@ -350,7 +350,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             XDocument doc;
             try
             {
-                doc = XDocument.Load(path);
+                doc = XDocument.Parse(System.IO.File.ReadAllText(path)); // not Load(path): a path such as "c:/..." would be taken for a URI
             }
             catch (XmlException ex)
             {
