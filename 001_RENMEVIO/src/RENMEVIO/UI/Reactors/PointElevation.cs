@@ -69,7 +69,7 @@ namespace RENMEVIO.UI.Reactors
         {
             base.WasModified(ent, tr);
 
-            if (ent is BlockReference br)
+            if (ent is BlockReference br && oldValues.TryGetValue(br.ObjectId, out var oldZ) && oldZ != DoubleToString.ToString(br.Position.Z))
             {
                 HChanged?.Invoke(new ElevationChangedEventArgs()
                 {

@@ -98,7 +98,7 @@ namespace RENMEVIO.UI.Reactors
             if (id.IsErased || !id.IsValid)
                 return;
 
-            var itm = RENMEVIO_EntityFactory.Create(id, tr);
+            var itm = RENMEVIO_EntityFactory.Create(tr.GetObject(id, OpenMode.ForRead) is AttributeReference attr ? attr.OwnerId : id, tr);
             if (itm is RENMEVIO_Point == false)
                 return;
 
