@@ -58,7 +58,7 @@ namespace RENMEVIO.Services
 
         private double delta => BaseLevel - this.OldBaseLevel;
 
-        private Vector3d v => -Vector3d.YAxis * delta;
+        private Vector3d v => -Vector3d.YAxis * delta * YScaleFactor * 100;
 
         private void Update(RENMEVIO_CrossectionProfileLine dtm_item)
         {
