@@ -79,7 +79,7 @@ namespace RENMEVIO.Tests
         }
 
         [Fact]
-        public void AttributeEditsAndElevationMovesReachThePointsXdata()
+        public void AttributeEditsAndElevationMovesReachThePointsXdataAndThePointsList()
         {
             PluginHost.Start(Points, "ATTEDIT", "30,0", "NUMER", "7", "H", "110.5", "", "MOVE", "30,0", "", "0,0", "1,1",
                 "MOVE", "20,0", "", "0,0,0", "0,0,2.5", "ATTEDIT", "10,0", "NUMER", "8", "");
@@ -88,6 +88,10 @@ namespace RENMEVIO.Tests
             Assert.Equal("NUMER=7 H=110.5 Nr=7 H=110.5", drawing[3]);
             Assert.Equal("NUMER=3 H=102.0 Nr=3 H=104.5", drawing[2]);
             Assert.Equal("NUMER=8 H=101.0 Nr=8 H=101", drawing[1]);
+            var repo = new PointsRepo();
+            Assert.Equal((31.0, 1.0, 110.5), (repo.Get("7").Value.X, repo.Get("7").Value.Y, repo.Get("7").Value.H));
+            Assert.Equal(104.5, repo.Get("3").Value.H);
+            Assert.Null(repo.Get("4"));
         }
 
         [Fact]

@@ -22,6 +22,7 @@ namespace RENMEVIO.Services
             var bld = new PointBuilder(p);
             block.UpgradeOpen();
             bld.Mark(block, args.Transaction);
+            Model.PointsRepo.Initialize();
         }
 
     }
