@@ -17,7 +17,10 @@ namespace Library
 
         public void Save(Config config) => Save(new Configs { config });
 
-        public void Save(Configs configs) =>
+        public void Save(Configs configs)
+        {
+            UserFile.EnsurePathExist(path);
             File.WriteAllLines(path, configs.SelectMany(c => new[] { "[" + c.Name + "]" }.Concat(c.Entries.Select(e => e.Key + separator + e.Value))));
+        }
     }
 }

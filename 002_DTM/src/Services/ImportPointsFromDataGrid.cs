@@ -9,6 +9,7 @@ namespace DTM.Services
     {
         System.Windows.Forms.DataGridView data;
         public List<Point> Points { get; set; }= new List<Point>();
+        public List<int> Rows { get; } = new List<int>();
         NumberFormatInfo format = new NumberFormatInfo() { NumberDecimalSeparator = "." };
         public ImportPointsFromDataGrid(System.Windows.Forms.DataGridView data)
         {
@@ -22,7 +23,7 @@ namespace DTM.Services
             foreach (System.Windows.Forms.DataGridViewRow row in data.Rows)
             {
                 var r = Import(row);
-                if (r != null) { Points.Add(r.Value); }
+                if (r != null) { Points.Add(r.Value); Rows.Add(row.Index); }
             }
             
         }

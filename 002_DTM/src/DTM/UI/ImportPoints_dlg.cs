@@ -42,6 +42,7 @@ namespace DTM.UI
 	    protected List<ComboBox> headerComboBoxes = new List<ComboBox>();
 	    protected List<ComboBox> attributesComboBoxes = new List<ComboBox>();
         private int _layerColumn = -1;
+        private List<int> _rows = new List<int>();
 
         public System.EventHandler<InvalidInputInControlEventArgs> InvalidInput;
         public System.EventHandler<PointsEventArgs> Draw;
@@ -228,6 +229,7 @@ namespace DTM.UI
 		    var importer = new ImportPointsFromDataGrid(data);
 		    importer.Import();
 		    this.Points = importer.Points;
+		    _rows = importer.Rows;
 			Draw?.Invoke(null, new PointsEventArgs(this.Points));
 		}
 
@@ -383,7 +385,7 @@ namespace DTM.UI
             {
                 return "";
             }
-            var index = this.Points.IndexOf(point);
+            var index = _rows[this.Points.IndexOf(point)];
             var lcell = data[_layerColumn, index];
             if (lcell == null)
                 return "";
@@ -399,6 +401,7 @@ namespace DTM.UI
             {
                 return "";
             }
+            index = _rows[index];
             if( data[column, index].Value == null )
             {
                 return "";
