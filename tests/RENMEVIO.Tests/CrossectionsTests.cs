@@ -122,11 +122,12 @@ namespace RENMEVIO.Tests
                 Draw(dialog);
             }))
             {
-                PluginHost.Start(Drawing, "DTM:DrawOrthoCrossection", "Ortogonalny", "30,-3", "", "ESC");
+                // the cross-section axes selected before the command (pick-first)
+                new PluginHost { PickFirst = new[] { new TypedValue(8, "DTM_CrossSection_Axis") } }.Run(Drawing, "DTM:DrawOrthoCrossection", "Ortogonalny", "ESC");
             }
 
             Assert.Equal(95, shownLevel);
-            var b0 = Sections().Single();
+            var b0 = Sections().Single(s => s.Attributes["KM"] == "Przekrój w km 1+030");
             // B0 bends: its points 7, 3, 8 lie 0, 5.86 and 18.44 m along the chord from 7 to 8
             Assert.Equal(new[] { (0.0, 3.4), (1.1714, 4.0), (3.6878, 4.7) }, b0.Terrain);
             Assert.Equal(new[] { "101.80", "103.00", "104.40", "0.00", "5.86", "18.44" }, b0.Labels);

@@ -97,6 +97,19 @@ namespace RENMEVIO.Tests
         }
 
         [Fact]
+        public void EditCurveTakesThePreselectedCurveWithoutAsking()
+        {
+            var edge = Path.Combine(Path.GetTempPath(), "curves_edge.dwg");
+            File.WriteAllText(edge, File.ReadAllText(Points).Replace("</ModelSpace>", "<Polyline3d layer=\"DTM_Edge_Zawale\"><Vertex position=\"0,0,100\" />"
+                + "<Vertex position=\"10,0,101\" /><XData app=\"ProfileSet\"><Item code=\"1000\" value=\"ItemTag=RENMEVIO_Edge\" /></XData></Polyline3d></ModelSpace>"));
+
+            var output = new PluginHost { PickFirst = new[] { new TypedValue(0, "POLYLINE") } }.Run(edge, "DTM:EditCurve", "NU", "4", "");
+
+            Assert.DoesNotContain("Wybierz oś", output);
+            Assert.Equal(new[] { "DTM_Edge_Zawale | 0,0,100 10,0,101 30,0,103 | ItemTag=RENMEVIO_Edge" }, Drawn());
+        }
+
+        [Fact]
         public void AddPointInsertsTheVertexIntoTheRightSegment()
         {
             var output = PluginHost.Start(Points, "DTM:Axis", "NU", "1, 3-4", "", "DTM:AddPoint", "15,0", "NU", "2", "21,-9", "");

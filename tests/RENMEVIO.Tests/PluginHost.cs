@@ -1,6 +1,9 @@
 using System.IO;
 using System.Linq;
 using ZwCAD;
+using ZwSoft.ZwCAD.ApplicationServices;
+using ZwSoft.ZwCAD.DatabaseServices;
+using ZwSoft.ZwCAD.EditorInput;
 
 namespace RENMEVIO.Tests
 {
@@ -12,12 +15,20 @@ namespace RENMEVIO.Tests
 
         public StringWriter Output { get; } = new StringWriter();
 
+        // The objects the user has selected before typing the first command (the pick-first set), chosen by a filter.
+        public TypedValue[] PickFirst { get; set; }
+
         public string Run(string drawing, params string[] lines)
         {
             var host = new Host(new StringReader(string.Join("\n", lines.Concat(new[] { "QUIT" })) + "\n"), Output);
             host.Open(drawing);
             host.NetLoad(PluginPath);
             host.RaiseIdle();
+            if (PickFirst != null)
+            {
+                var editor = Application.DocumentManager.MdiActiveDocument.Editor;
+                editor.SetImpliedSelection(editor.SelectAll(new SelectionFilter(PickFirst)).Value.GetObjectIds());
+            }
             host.Run();
             return Output.ToString();
         }
