@@ -70,7 +70,7 @@ namespace DTM.Services.Profile
                 foreach (var k in asDict.AsDictionary)
                 {
                     var tag = k.Key;
-                    var vals = k.Value.Split(',').ToList();
+                    var vals = k.Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                     var obj = new List<Object>();
                     vals.ForEach(val=>obj.Add(val));
                     re.ProfilItems.Add(new ProfileItem(tag,obj));
