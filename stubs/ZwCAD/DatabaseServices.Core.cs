@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using ZwSoft.ZwCAD.Runtime;
@@ -87,82 +88,16 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public override string ToString() => "(" + _handle.ToString(CultureInfo.InvariantCulture) + ")";
     }
 
-    public class ObjectIdCollection : DisposableWrapper, IList, IEnumerable<ObjectId>
+    public class ObjectIdCollection : Collection<ObjectId>
     {
-        private readonly List<ObjectId> _ids = new List<ObjectId>();
-
         public ObjectIdCollection()
         {
         }
 
         public ObjectIdCollection(ObjectId[] ids)
+            : base(new List<ObjectId>(ids ?? new ObjectId[0]))
         {
-            _ids.AddRange(ids ?? new ObjectId[0]);
         }
-
-        public int Count => _ids.Count;
-
-        public ObjectId this[int index]
-        {
-            get => _ids[index];
-            set => _ids[index] = value;
-        }
-
-        public int Add(ObjectId id)
-        {
-            _ids.Add(id);
-            return _ids.Count - 1;
-        }
-
-        public bool Contains(ObjectId id) => _ids.Contains(id);
-
-        public int IndexOf(ObjectId id) => _ids.IndexOf(id);
-
-        public void Insert(int index, ObjectId id) => _ids.Insert(index, id);
-
-        public void Remove(ObjectId id) => _ids.Remove(id);
-
-        public void RemoveAt(int index) => _ids.RemoveAt(index);
-
-        public void Clear() => _ids.Clear();
-
-        public void CopyTo(ObjectId[] array, int index) => _ids.CopyTo(array, index);
-
-        public IEnumerator<ObjectId> GetEnumerator() => _ids.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => _ids.GetEnumerator();
-
-        object IList.this[int index]
-        {
-            get => _ids[index];
-            set => _ids[index] = (ObjectId)value;
-        }
-
-        bool IList.IsReadOnly => false;
-
-        bool IList.IsFixedSize => false;
-
-        object ICollection.SyncRoot => this;
-
-        bool ICollection.IsSynchronized => false;
-
-        int IList.Add(object value) => Add((ObjectId)value);
-
-        bool IList.Contains(object value) => value is ObjectId id && Contains(id);
-
-        int IList.IndexOf(object value) => value is ObjectId id ? IndexOf(id) : -1;
-
-        void IList.Insert(int index, object value) => Insert(index, (ObjectId)value);
-
-        void IList.Remove(object value)
-        {
-            if (value is ObjectId id)
-            {
-                Remove(id);
-            }
-        }
-
-        void ICollection.CopyTo(Array array, int index) => ((ICollection)_ids).CopyTo(array, index);
     }
 
     public struct TypedValue : IEquatable<TypedValue>

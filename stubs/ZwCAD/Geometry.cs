@@ -362,75 +362,8 @@ namespace ZwSoft.ZwCAD.Geometry
         public static bool operator !=(Matrix3d a, Matrix3d b) => !a.Equals(b);
     }
 
-    public class Point3dCollection : Runtime.DisposableWrapper, IList, IEnumerable<Point3d>
+    public class Point3dCollection : System.Collections.ObjectModel.Collection<Point3d>
     {
-        private readonly List<Point3d> _points = new List<Point3d>();
-
-        public Point3dCollection()
-        {
-        }
-
-        public int Count => _points.Count;
-
-        public Point3d this[int index]
-        {
-            get => _points[index];
-            set => _points[index] = value;
-        }
-
-        object IList.this[int index]
-        {
-            get => _points[index];
-            set => _points[index] = (Point3d)value;
-        }
-
-        public int Add(Point3d p)
-        {
-            _points.Add(p);
-            return _points.Count - 1;
-        }
-
-        public void Clear() => _points.Clear();
-
-        public bool Contains(Point3d p) => _points.Contains(p);
-
-        public int IndexOf(Point3d p) => _points.IndexOf(p);
-
-        public void Insert(int index, Point3d p) => _points.Insert(index, p);
-
-        public void Remove(Point3d p) => _points.Remove(p);
-
-        public void RemoveAt(int index) => _points.RemoveAt(index);
-
-        public IEnumerator GetEnumerator() => _points.GetEnumerator();
-
-        IEnumerator<Point3d> IEnumerable<Point3d>.GetEnumerator() => _points.GetEnumerator();
-
-        bool IList.IsReadOnly => false;
-
-        bool IList.IsFixedSize => false;
-
-        object ICollection.SyncRoot => this;
-
-        bool ICollection.IsSynchronized => false;
-
-        int IList.Add(object value) => Add((Point3d)value);
-
-        bool IList.Contains(object value) => value is Point3d p && Contains(p);
-
-        int IList.IndexOf(object value) => value is Point3d p ? IndexOf(p) : -1;
-
-        void IList.Insert(int index, object value) => Insert(index, (Point3d)value);
-
-        void IList.Remove(object value)
-        {
-            if (value is Point3d p)
-            {
-                Remove(p);
-            }
-        }
-
-        void ICollection.CopyTo(Array array, int index) => ((ICollection)_points).CopyTo(array, index);
     }
 }
 
