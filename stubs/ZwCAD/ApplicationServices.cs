@@ -178,7 +178,15 @@ namespace ZwSoft.ZwCAD.ApplicationServices.Core
 
         public static event EventHandler Idle;
 
-        internal static void RaiseIdle() => Idle?.Invoke(null, EventArgs.Empty);
+        // Raised again while handlers were added during it: the host is still idle after they ran.
+        internal static void RaiseIdle()
+        {
+            var raised = new HashSet<Delegate>();
+            while (Idle != null && Idle.GetInvocationList().Count(raised.Add) > 0)
+            {
+                Idle.Invoke(null, EventArgs.Empty);
+            }
+        }
 
         public static object GetSystemVariable(string name)
         {

@@ -338,7 +338,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         }
 
         // The path as given, or with Windows separators turned into '/' when that names a file (the plug-in builds
-        // its paths with '\'); null when neither exists.
+        // its paths with '\'), or a file of that folder whose name differs only in case; null when none exists.
         internal static string ExistingPath(string path)
         {
             if (string.IsNullOrEmpty(path))
@@ -350,7 +350,15 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                 return path;
             }
             var unix = path.Replace('\\', '/');
-            return File.Exists(unix) ? unix : null;
+            if (File.Exists(unix))
+            {
+                return unix;
+            }
+            // Windows file names ignore case (Mono 6.8 no longer maps them under MONO_IOMAP).
+            var folder = Path.GetDirectoryName(unix);
+            return Directory.Exists(folder)
+                ? Directory.EnumerateFiles(folder).FirstOrDefault(f => string.Equals(Path.GetFileName(f), Path.GetFileName(unix), StringComparison.OrdinalIgnoreCase))
+                : null;
         }
 
         internal void SaveToFile(string path)

@@ -794,7 +794,9 @@ namespace ZwSoft.ZwCAD.EditorInput
                     WriteLine("*Invalid selection*");
                     continue;
                 }
-                var accepted = found.Where(e => filter == null || filter.Matches(e)).Select(e => e.ObjectId).ToList();
+                var accepted = found.Where(e => filter == null || filter.Matches(e))
+                    .Where(e => !options.RejectObjectsOnLockedLayers || !((Database.LayerTable.Find(e.Layer) as LayerTableRecord)?.IsLocked ?? false))
+                    .Select(e => e.ObjectId).ToList();
                 var added = accepted.Where(id => !selected.Contains(id)).ToList();
                 selected.AddRange(added);
                 WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} found, {1} total", accepted.Count, selected.Count));
@@ -1031,7 +1033,7 @@ namespace ZwSoft.ZwCAD.EditorInput
                 }
             }
             // The polygon lies wholly inside a closed outline.
-            return outline.Count > 2 && InsidePolygon(polygon[0], outline);
+            return outline.Count > 2 && outline[0] == outline[outline.Count - 1] && InsidePolygon(polygon[0], outline);
         }
 
         internal static double DistanceToOutline(Point3d p, IList<Point3d> outline)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -55,17 +56,11 @@ namespace RENMEVIO.Tests
         }
 
         [Fact]
-        public void DrawPointsDrawsTheSampleFileWithTheTemplateFromTheCodesPaths()
+        public void DrawPointsDrawsTheShippedSampleFileWithThePointTemplate()
         {
-            // the code's paths, from the current directory: ..\..\..\DTM_Tests\SampleData\12_MAL.txt and c:\Szansa\...\ZWGEO_Pt.dwg
-            var root = TempDir("drawpoints");
-            var current = Directory.CreateDirectory(Path.Combine(root, "bin", "Debug", "net48")).FullName;
-            var data = Directory.CreateDirectory(Path.Combine(root, "DTM_Tests", "SampleData")).FullName;
-            File.WriteAllLines(Path.Combine(data, "12_MAL.txt"), Enumerable.Range(1, 623).Select(i => $"{i} {5000 + i * 0.5} {6000 + i % 7} {100 + i % 5}"));
-            var templates = Directory.CreateDirectory(Path.Combine(current, "c:", "Szansa", "ZWGeo", "2026", "PL", "Templates")).FullName;
-            File.Copy(Path.Combine(Path.GetDirectoryName(PluginHost.PluginPath), "Templates", "Points", "ZWGEO_PT.dwg"), Path.Combine(templates, "ZWGEO_Pt.dwg"));
+            // README's start folder bin/Debug/net48: ..\..\..\DTM_Tests\SampleData\12_MAL.txt is the repository's own file
             var previous = Directory.GetCurrentDirectory();
-            Directory.SetCurrentDirectory(current);
+            Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(Sample()), "..", "..", "bin", "Debug", "net48")).FullName);
             try
             {
                 var output = PluginHost.Start(null, "Test_DTM_DrawPoints");
@@ -84,7 +79,9 @@ namespace RENMEVIO.Tests
                 // point blocks made from the template: they carry its attribute NUMER
                 var points = space.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>()
                     .Where(b => b.AttributeCollection.Cast<ObjectId>().Any(id => ((AttributeReference)tr.GetObject(id, OpenMode.ForRead)).Tag == "NUMER"));
-                Assert.Equal(623, points.Count());
+                // at the file's coordinates ("number X Y Z")
+                var file = File.ReadAllLines(Path.Combine(Path.GetDirectoryName(Sample()), "..", "..", "DTM_Tests", "SampleData", "12_MAL.txt")).Select(l => l.Split(' '));
+                Assert.Equal(file.Select(f => f[1] + " " + f[2]).OrderBy(p => p), points.Select(b => b.Position.X.ToString("0.00", CultureInfo.InvariantCulture) + " " + b.Position.Y.ToString("0.00", CultureInfo.InvariantCulture)).OrderBy(p => p));
             }
         }
     }

@@ -70,7 +70,7 @@ namespace RENMEVIO.Tests
             pointDrawCfg.H_FromAttribute = true;
             pointDrawCfg.Number_Attribute = "Numer";
             pointDrawCfg.H_Attribute = "H";
-            pointDrawCfg.TemplatesPath = "c:\\Szansa\\ZWGeo\\2026\\PL\\Templates\\";
+            pointDrawCfg.TemplatesPath = RENMEVIO_Application.TemplatesPath + @"Points\";
 
             this.startTransaction();
 

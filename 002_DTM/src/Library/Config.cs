@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace Library
 {
-    // One [Section] of a .cfg/.mem file: key -> value, numbers kept in invariant culture.
+    // One [Section] of a .cfg/.mem file: key -> value, numbers kept in invariant culture (read also in the current one).
     public class Config
     {
         protected Dictionary<string, string> _cfg = new Dictionary<string, string>();
@@ -26,7 +26,8 @@ namespace Library
         public string AsString(string key) => _cfg.TryGetValue(key, out var value) ? value : "";
 
         public double AsDouble(string key, double defaultValue) =>
-            double.TryParse(AsString(key), NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : defaultValue;
+            double.TryParse(AsString(key), NumberStyles.Float, CultureInfo.InvariantCulture, out var value)
+            || double.TryParse(AsString(key), NumberStyles.Float, CultureInfo.CurrentCulture, out value) ? value : defaultValue;
 
         public int AsInt(string key) => int.TryParse(AsString(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out var value) ? value : 0;
 

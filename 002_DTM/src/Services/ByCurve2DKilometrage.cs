@@ -28,7 +28,7 @@ namespace DTM.Services {
 
                 var dist = Pt1.Distance2D(Pt2);
                 firstToN = firstToN + dist;
-                if(Pt2.Distance2D(ptClosest.Value) < 0.01)  return (StartKm + firstToN);
+                if(Pt1.Distance2D(ptClosest.Value) + ptClosest.Value.Distance2D(Pt2) - dist < 0.01)  return (StartKm + firstToN - dist + Pt1.Distance2D(ptClosest.Value));
 
                 Pt1 = Pt2;
             }
@@ -74,7 +74,7 @@ namespace DTM.Services {
 
                 var dist = Pt1.Distance2D(Pt2);
                 firstToN = firstToN + dist;
-                if (Pt2.Distance2D(ptClosest.Value) < 0.01) return (StartKm+ firstToN);
+                if (Pt1.Distance2D(ptClosest.Value) + ptClosest.Value.Distance2D(Pt2) - dist < 0.01) return (StartKm+ firstToN - dist + Pt1.Distance2D(ptClosest.Value));
 
                 Pt1 = Pt2;
             }

@@ -286,8 +286,8 @@ namespace RENMEVIO.Commands
             }
 
             // dodatkowy odstęp między siatkami
-            double stepX = maxWidth + defaultConfig.CrossectionsXSpace;
-            double stepY = maxHeight + defaultConfig.CrossectionsYSpace;
+            double stepX = maxWidth + ((CrossectionConfig)_config).CrossectionsXSpace;
+            double stepY = maxHeight + ((CrossectionConfig)_config).CrossectionsYSpace;
 
             return (stepX, stepY);
         }
