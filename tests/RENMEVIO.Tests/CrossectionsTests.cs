@@ -58,7 +58,7 @@ namespace RENMEVIO.Tests
             }
         }
 
-        // The cross-section dialog: the template chosen in the file dialog (Templates\Crossections\), base level 95, Rysuj.
+        // The cross-section dialog: the template chosen in the file dialog (Templates\Crossections\), base level 95, spacing 10, Rysuj.
         private static void ChooseTemplate(Form dialog)
         {
             using (new Dialogs(files =>
@@ -75,8 +75,11 @@ namespace RENMEVIO.Tests
             {
                 root = root.Parent;
             }
-            var level = root.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).Single(i => i.Label == "Poziom bazowy");
+            var items = root.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).ToList();
+            var level = items.Single(i => i.Label == "Poziom bazowy");
             level.PropertyDescriptor.SetValue(grid.SelectedObject, level.PropertyDescriptor.Converter.ConvertFromInvariantString("95"));
+            var spacing = items.Single(i => i.Label == "CrossectionsXSpace");
+            spacing.PropertyDescriptor.SetValue(grid.SelectedObject, spacing.PropertyDescriptor.Converter.ConvertFromInvariantString("10"));
             Draw(dialog);
         }
 
@@ -94,7 +97,8 @@ namespace RENMEVIO.Tests
             Assert.Equal(2, sections.Count);
             var (b1, b0) = (sections[0], sections[1]);
             Assert.Equal(new[] { 0.0, -30 }, new[] { b1.Reference.Position.X, b1.Reference.Position.Y });
-            Assert.True(b0.Reference.Position.X > 8.7 && b0.Reference.Position.Y == -30);
+            // the widest block (8.88) plus the spacing typed in the dialog
+            Assert.Equal(new[] { 18.88, -30 }, new[] { System.Math.Round(b0.Reference.Position.X, 2), b0.Reference.Position.Y });
             // distances along B1 0, 10, 18 m at 1:500, elevations 99.5, 101, 102.2 above base level 95 at 1:200
             Assert.Equal(new[] { (0.0, 2.25), (2.0, 3.0), (3.6, 3.6) }, b1.Terrain);
             Assert.Equal(new[] { "99.50", "101.00", "102.20", "0.00", "10.00", "18.00" }, b1.Labels);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DTM.Model;
@@ -63,12 +64,35 @@ namespace RENMEVIO.Tests
         }
 
         [Fact]
-        public void KilometrageAlongACurveIsThe2DLengthUpToTheVertex()
+        public void KilometrageAlongACurveIsThe2DLengthUpToTheClosestAxisPoint()
         {
             var km = new ByCurve2DKilometrage(new DTM.Model.Axis(new List<Point> { new Point(0, 0, 0), new Point(3, 4, 100), new Point(3, 10, 0) }));
 
             Assert.Equal(5, km.GetAt(new Point(3, 4, 100)), 9);
             Assert.Equal(11, km.EndKm, 9);
+            Assert.Equal(8, km.GetAt(new Point(4, 7, 50)), 9);
+
+            // beside the second segment of a bent axis: 2347.6 + 50 + 15
+            var axis = new DTM.Model.Axis(new List<Point> { new Point(100, 200, 0), new Point(130, 240, 0), new Point(160, 240, 0), new Point(160, 280, 0) }) { BaseKilometrage = 2347.6 };
+            Assert.Equal(2412.6, new ByAxis2DKilometrage(axis).GetAt(new Point(145, 243, 52.5)), 9);
+            Assert.Equal(2397.6, new ByAxis2DKilometrage(axis).GetAt(new Point(130, 240, 0)), 9);
+        }
+
+        [Fact]
+        public void NumbersAreReadInvariantElseInTheCurrentCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("pl-PL");
+            try
+            {
+                // RENMEVIO_Axis.BaseKilometrage writes value.ToString() in the current culture
+                Assert.Equal(1234.5, new Config("Axis").Set("BaseKm", 1234.5.ToString()).AsDouble("BaseKm", 0), 9);
+                Assert.Equal(1234.5, new Config("Axis").Set("BaseKm", "1234.5").AsDouble("BaseKm", 0), 9);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -171,6 +171,11 @@ namespace RENMEVIO.Tests
             Form dlg = null;
             var seen = new List<string>();
             string output;
+            void No(Form f)
+            {
+                seen.Add(f.Text); // the question IDS_Profile_InvalidKind_prompt, title IDS_Question
+                Dialogs.All(f).OfType<Button>().First(b => b.Text == "No").PerformClick();
+            }
             using (new Dialogs(
                 f => Later(dlg = f, () => Click(f, "SelectTemplate_btn")),
                 f =>
@@ -183,18 +188,17 @@ namespace RENMEVIO.Tests
                         seen.Add(Shown(dlg, "KORONA") + " " + DrawEnabled(dlg));
                         Pick(dlg, "KORONA");
                         seen.Add(Shown(dlg, "KORONA") + " " + DrawEnabled(dlg));
+                        // the axis, now KORONA's, lies on the locked temporary layer while ZAWALE is picked
+                        Pick(dlg, "ZAWALE");
+                        seen.Add(Shown(dlg, "ZAWALE"));
                         Set(dlg, "Poziom bazowy", "95");
                         Set(dlg, "Współczynnik X", "1:100");
                         Click(dlg, "Continue_btn");
                     });
                 },
-                f =>
-                {
-                    seen.Add(f.Text); // the question IDS_Profile_InvalidKind_prompt, title IDS_Question
-                    Dialogs.All(f).OfType<Button>().First(b => b.Text == "No").PerformClick();
-                }))
+                No, No))
             {
-                output = PluginHost.Start(Sample(), "DTM:DrawProfile", "20,10", "", "5,0", "", "ESC");
+                output = PluginHost.Start(Sample(), "DTM:DrawProfile", "20,10", "", "5,0", "", "5,0", "", "ESC");
             }
             Assert.Contains("Wskaż położenie profilu", output);
             using (var tr = Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartTransaction())
@@ -225,7 +229,7 @@ namespace RENMEVIO.Tests
             Assert.Equal(new[]
             {
                 "draw False", "Pytanie", "Dodaj False",
-                "Elementów: 1 True", "95 1:100 Elementów: 1 Dodaj True", "cleared False",
+                "Elementów: 1 True", "Dodaj", "95 1:100 Elementów: 1 Dodaj True", "cleared False",
             }, seen);
             Assert.Contains("TYTUL=Profil podłużny", File.ReadAllLines(exported));
             Assert.DoesNotContain("Wskaż położenie profilu", output);
