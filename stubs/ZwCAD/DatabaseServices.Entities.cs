@@ -36,12 +36,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             set => _color = value ?? Color.FromColorIndex(ColorMethod.ByLayer, 256);
         }
 
-        public int ColorIndex
-        {
-            get => _color.ColorIndex;
-            set => _color = Color.FromColorIndex(ColorMethod.ByAci, (short)value);
-        }
-
         public string Linetype
         {
             get => _linetype;

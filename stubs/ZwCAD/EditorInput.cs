@@ -1116,57 +1116,11 @@ namespace ZwSoft.ZwCAD.EditorInput
         }
     }
 
-    // Evaluates a selection filter on an entity: codes 0 (DXF type), 8 (layer), 2 (block name), 70 (flags), 62 (colour index),
-    // 6 (linetype), 1001 (xdata application), with -4 "<AND"/"AND>", "<OR"/"OR>", "<NOT"/"NOT>", "<XOR"/"XOR>" groups.
+    // Evaluates a selection filter on an entity: codes 0 (DXF type), 8 (layer) and 70 (flags); the -4 "<AND"/"AND>" brackets
+    // add nothing, since every test of the filter must match.
     internal static class SelectionFilterEvaluator
     {
-        internal static bool Matches(TypedValue[] values, Entity entity)
-        {
-            var index = 0;
-            var results = new List<bool>();
-            while (index < values.Length)
-            {
-                results.Add(Evaluate(values, ref index, entity));
-            }
-            return results.All(r => r);
-        }
-
-        private static bool Evaluate(TypedValue[] values, ref int index, Entity entity)
-        {
-            var tv = values[index++];
-            if (tv.TypeCode != -4)
-            {
-                return Test(tv.TypeCode, tv.Value, entity);
-            }
-            var op = Convert.ToString(tv.Value, CultureInfo.InvariantCulture).Trim().ToUpperInvariant();
-            if (!op.StartsWith("<"))
-            {
-                return true;
-            }
-            var name = op.Substring(1);
-            var operands = new List<bool>();
-            while (index < values.Length)
-            {
-                var next = values[index];
-                if (next.TypeCode == -4 && Convert.ToString(next.Value, CultureInfo.InvariantCulture).Trim().ToUpperInvariant() == name + ">")
-                {
-                    index++;
-                    break;
-                }
-                operands.Add(Evaluate(values, ref index, entity));
-            }
-            switch (name)
-            {
-                case "OR":
-                    return operands.Any(r => r);
-                case "NOT":
-                    return !operands.All(r => r);
-                case "XOR":
-                    return operands.Count(r => r) == 1;
-                default:
-                    return operands.All(r => r);
-            }
-        }
+        internal static bool Matches(TypedValue[] values, Entity entity) => values.All(tv => tv.TypeCode == -4 || Test(tv.TypeCode, tv.Value, entity));
 
         private static bool Test(int code, object value, Entity entity)
         {
@@ -1176,137 +1130,18 @@ namespace ZwSoft.ZwCAD.EditorInput
                     return Wildcard.Match(entity.DxfName, Convert.ToString(value, CultureInfo.InvariantCulture));
                 case 8:
                     return Wildcard.Match(entity.Layer, Convert.ToString(value, CultureInfo.InvariantCulture));
-                case 2:
-                    return entity is BlockReference br && Wildcard.Match(br.Name, Convert.ToString(value, CultureInfo.InvariantCulture));
-                case 6:
-                    return Wildcard.Match(entity.Linetype, Convert.ToString(value, CultureInfo.InvariantCulture));
-                case 62:
-                    return entity.ColorIndex == Convert.ToInt32(value, CultureInfo.InvariantCulture);
                 case 70:
                     return entity.DxfFlags == Convert.ToInt32(value, CultureInfo.InvariantCulture);
-                case 1001:
-                    return HasXDataFor(entity, Convert.ToString(value, CultureInfo.InvariantCulture));
                 default:
                     return false;
             }
         }
-
-        private static bool HasXDataFor(Entity entity, string pattern)
-        {
-            var xdata = entity.XData;
-            if (xdata == null)
-            {
-                return false;
-            }
-            foreach (TypedValue tv in xdata)
-            {
-                if (tv.TypeCode == 1001 && Wildcard.Match(Convert.ToString(tv.Value, CultureInfo.InvariantCulture), pattern))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
     }
 
-    // CAD wildcard matching (wcmatch): comma-separated alternatives, "~" negation, "*", "?", "#" digit, "@" letter,
-    // "." non-alphanumeric, "[...]" classes, "`" escape; case-insensitive.
+    // CAD wildcard matching (wcmatch) as far as the plug-in uses it: "*" stands for any text; case-insensitive.
     internal static class Wildcard
     {
-        internal static bool Match(string text, string pattern)
-        {
-            text = text ?? "";
-            if (pattern == null)
-            {
-                return false;
-            }
-            foreach (var alternative in SplitAlternatives(pattern))
-            {
-                var negate = alternative.StartsWith("~") && alternative.Length > 1;
-                var body = negate ? alternative.Substring(1) : alternative;
-                var regex = new Regex("^" + ToRegex(body) + "$", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
-                if (regex.IsMatch(text) != negate)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        private static IEnumerable<string> SplitAlternatives(string pattern)
-        {
-            var current = new StringBuilder();
-            for (var i = 0; i < pattern.Length; i++)
-            {
-                var c = pattern[i];
-                if (c == '`' && i + 1 < pattern.Length)
-                {
-                    current.Append(c).Append(pattern[++i]);
-                }
-                else if (c == ',')
-                {
-                    yield return current.ToString();
-                    current.Clear();
-                }
-                else
-                {
-                    current.Append(c);
-                }
-            }
-            yield return current.ToString();
-        }
-
-        private static string ToRegex(string pattern)
-        {
-            var sb = new StringBuilder();
-            for (var i = 0; i < pattern.Length; i++)
-            {
-                var c = pattern[i];
-                switch (c)
-                {
-                    case '`':
-                        if (i + 1 < pattern.Length)
-                        {
-                            sb.Append(Regex.Escape(pattern[++i].ToString()));
-                        }
-                        break;
-                    case '*':
-                        sb.Append(".*");
-                        break;
-                    case '?':
-                        sb.Append('.');
-                        break;
-                    case '#':
-                        sb.Append("[0-9]");
-                        break;
-                    case '@':
-                        sb.Append("\\p{L}");
-                        break;
-                    case '.':
-                        sb.Append("[^\\p{L}0-9]");
-                        break;
-                    case '[':
-                        var end = pattern.IndexOf(']', i + 1);
-                        if (end < 0)
-                        {
-                            sb.Append("\\[");
-                            break;
-                        }
-                        var inner = pattern.Substring(i + 1, end - i - 1);
-                        var negated = inner.StartsWith("~");
-                        if (negated)
-                        {
-                            inner = inner.Substring(1);
-                        }
-                        sb.Append('[').Append(negated ? "^" : "").Append(inner.Replace("\\", "\\\\").Replace("]", "\\]")).Append(']');
-                        i = end;
-                        break;
-                    default:
-                        sb.Append(Regex.Escape(c.ToString()));
-                        break;
-                }
-            }
-            return sb.ToString();
-        }
+        internal static bool Match(string text, string pattern) => pattern != null
+            && Regex.IsMatch(text ?? "", "^" + string.Join(".*", pattern.Split('*').Select(Regex.Escape)) + "$", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
     }
 }
