@@ -219,24 +219,15 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
     public sealed class IdPair
     {
-        internal IdPair(ObjectId key, ObjectId value, bool isCloned, bool isPrimary, bool isOwnerXlated)
+        internal IdPair(ObjectId key, ObjectId value)
         {
             Key = key;
             Value = value;
-            IsCloned = isCloned;
-            IsPrimary = isPrimary;
-            IsOwnerXlated = isOwnerXlated;
         }
 
         internal ObjectId Key { get; }
 
         public ObjectId Value { get; }
-
-        internal bool IsCloned { get; }
-
-        internal bool IsPrimary { get; }
-
-        internal bool IsOwnerXlated { get; }
     }
 
     // Source id -> clone id, filled by Database.DeepCloneObjects / WblockCloneObjects.
@@ -296,20 +287,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public DBObject DBObject { get; }
     }
 
-    public class ObjectErasedEventArgs : ObjectEventArgs
-    {
-        internal ObjectErasedEventArgs(DBObject obj, bool erased)
-            : base(obj)
-        {
-            Erased = erased;
-        }
-
-        public bool Erased { get; }
-    }
-
     public delegate void ObjectEventHandler(object sender, ObjectEventArgs e);
-
-    public delegate void ObjectErasedEventHandler(object sender, ObjectErasedEventArgs e);
 
     public enum OpenMode
     {

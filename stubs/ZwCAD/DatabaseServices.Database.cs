@@ -97,13 +97,9 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         public event ObjectEventHandler ObjectOpenedForModify;
 
-        public event ObjectErasedEventHandler ObjectErased;
-
         internal void RaiseAppended(DBObject obj) => ObjectAppended?.Invoke(this, new ObjectEventArgs(obj));
 
         internal void RaiseModified(DBObject obj) => ObjectModified?.Invoke(this, new ObjectEventArgs(obj));
-
-        internal void RaiseErased(DBObject obj) => ObjectErased?.Invoke(this, new ObjectErasedEventArgs(obj, true));
 
         // ----- object store -----
 
@@ -388,7 +384,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             {
                 var clone = context.Clone(entity);
                 record.AppendEntity((Entity)clone);
-                context.Pair(entity, clone, true);
+                context.Pair(entity, clone);
             }
             context.Translate();
             return record.ObjectId;
@@ -423,7 +419,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             {
                 if (sourceId.IsNull)
                 {
-                    mapping.Add(new IdPair(sourceId, ObjectId.Null, false, true, false));
+                    mapping.Add(new IdPair(sourceId, ObjectId.Null));
                     continue;
                 }
                 var source = sourceId.Target;
@@ -447,7 +443,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                                 clone.Name = record.Name + "$" + n;
                             }
                             table.Add(clone);
-                            context.Pair(source, clone, true);
+                            context.Pair(source, clone);
                         }
                         else if (cloning == DuplicateRecordCloning.Replace && !ReferenceEquals(existing, source))
                         {
@@ -455,7 +451,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                         }
                         else
                         {
-                            mapping.Add(new IdPair(sourceId, existing.ObjectId, false, true, true));
+                            mapping.Add(new IdPair(sourceId, existing.ObjectId));
                         }
                         break;
                     case DBDictionary dictionary:
@@ -465,7 +461,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                         {
                             var clone = context.Clone(source);
                             dictionary.SetAt(dictionary.FreeKey(key), clone);
-                            context.Pair(source, clone, true);
+                            context.Pair(source, clone);
                         }
                         else if (cloning == DuplicateRecordCloning.Replace && !ReferenceEquals(found, source))
                         {
@@ -473,13 +469,13 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                         }
                         else
                         {
-                            mapping.Add(new IdPair(sourceId, found.ObjectId, false, true, true));
+                            mapping.Add(new IdPair(sourceId, found.ObjectId));
                         }
                         break;
                     case BlockTableRecord block when source is Entity:
                         var entity = (Entity)context.Clone(source);
                         block.AppendEntity(entity);
-                        context.Pair(source, entity, true);
+                        context.Pair(source, entity);
                         break;
                     default:
                         throw new Runtime.Exception(ErrorStatus.IllegalReplacement, "eIllegalReplacement: " + source.TypeName + " into " + owner.TypeName);
@@ -510,15 +506,15 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         internal DBObject Clone(DBObject source) => source.CloneDetached(true);
 
         // Records the pair (and the pairs of the owned objects, in order); the clone must be resident.
-        internal void Pair(DBObject source, DBObject clone, bool primary)
+        internal void Pair(DBObject source, DBObject clone)
         {
-            _map.Add(new IdPair(source.ObjectId, clone.ObjectId, true, primary, true));
+            _map.Add(new IdPair(source.ObjectId, clone.ObjectId));
             _pending.Enqueue(clone);
             var sourceChildren = source.OwnedObjects().Where(c => !c.IsErased).ToList();
             var cloneChildren = clone.OwnedObjects().ToList();
             for (var i = 0; i < sourceChildren.Count && i < cloneChildren.Count; i++)
             {
-                Pair(sourceChildren[i], cloneChildren[i], false);
+                Pair(sourceChildren[i], cloneChildren[i]);
             }
         }
 
@@ -542,7 +538,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                 child.OwnerObject = existing;
                 _target.AddToStore(child, true);
             }
-            Pair(source, existing, true);
+            Pair(source, existing);
         }
 
         internal void Translate()
@@ -589,7 +585,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                     var existing = table?.Find(record.Name);
                     if (existing != null)
                     {
-                        _map.Add(new IdPair(id, existing.ObjectId, false, false, true));
+                        _map.Add(new IdPair(id, existing.ObjectId));
                         return existing.ObjectId;
                     }
                     if (table == null)
@@ -598,7 +594,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                     }
                     var clone = (SymbolTableRecord)Clone(record);
                     table.Add(clone);
-                    Pair(record, clone, false);
+                    Pair(record, clone);
                     return clone.ObjectId;
                 case MLeaderStyle style:
                     var key = (style.OwnerObject as DBDictionary)?.KeyOf(style) ?? style.Name;
@@ -606,12 +602,12 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                     if (dictionary.Contains(key))
                     {
                         var found = dictionary.GetAt(key);
-                        _map.Add(new IdPair(id, found, false, false, true));
+                        _map.Add(new IdPair(id, found));
                         return found;
                     }
                     var styleClone = Clone(style);
                     dictionary.SetAt(key, styleClone);
-                    Pair(style, styleClone, false);
+                    Pair(style, styleClone);
                     return styleClone.ObjectId;
                 default:
                     return ObjectId.Null;

@@ -391,30 +391,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         // The 3D length along the curve from its start to the point.
         public double GetDistAtPoint(Point3d point) => GetDistanceAtParameter(GetParameterAtPoint(point));
 
-        public Point3d GetPointAtDist(double value)
-        {
-            var segments = Segments();
-            if (segments.Count == 0)
-            {
-                return FirstPoint();
-            }
-            if (value < -1e-9 || value > CurveLength + 1e-9)
-            {
-                throw new Runtime.Exception(ErrorStatus.InvalidInput, "eInvalidInput: distance " + value.ToString(CultureInfo.InvariantCulture));
-            }
-            var left = Math.Max(0, value);
-            foreach (var s in segments)
-            {
-                var length = s.Key.DistanceTo(s.Value);
-                if (left <= length)
-                {
-                    return length == 0 ? s.Key : At(s.Key, s.Value, left / length);
-                }
-                left -= length;
-            }
-            return segments[segments.Count - 1].Value;
-        }
-
         internal override Extents3d? ComputeExtents() => ExtentsOf(CurvePoints);
 
         internal override IList<Point3d> SelectionOutline() =>
@@ -1084,9 +1060,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             get => _origin;
             set => _origin = value;
         }
-
-        public bool IsLayout => Name.StartsWith("*Model_Space", StringComparison.OrdinalIgnoreCase)
-            || Name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase);
 
         public bool HasAttributeDefinitions => Entities.Any(e => !e.IsErased && e is AttributeDefinition);
 

@@ -79,7 +79,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             Db?.TouchForWrite(this);
             _erased = true;
             OnErased();
-            Db?.RaiseErased(this);
         }
 
         // What else an erase does: erases what the object owns; a vertex leaves its polyline.

@@ -539,8 +539,6 @@ namespace ZwSoft.ZwCAD.EditorInput
 
         public void WriteMessage(string message) => Host.Active.Write(message);
 
-        public void WriteMessage(string format, params object[] args) => Host.Active.Write(args == null || args.Length == 0 ? format : string.Format(format, args));
-
         internal void WriteLine(string message) => Host.Active.WriteLine(message);
 
         // ---- input plumbing ----
@@ -669,8 +667,6 @@ namespace ZwSoft.ZwCAD.EditorInput
             }
         }
 
-        public PromptDoubleResult GetDouble(string message) => GetDouble(new PromptDoubleOptions(message));
-
         public PromptDoubleResult GetDouble(PromptDoubleOptions options)
         {
             while (true)
@@ -706,8 +702,6 @@ namespace ZwSoft.ZwCAD.EditorInput
                 WriteLine("Requires numeric value.");
             }
         }
-
-        public PromptEntityResult GetEntity(string message) => GetEntity(new PromptEntityOptions(message));
 
         public PromptEntityResult GetEntity(PromptEntityOptions options)
         {
@@ -749,8 +743,6 @@ namespace ZwSoft.ZwCAD.EditorInput
         public PromptSelectionResult GetSelection() => GetSelection(new PromptSelectionOptions(), null);
 
         public PromptSelectionResult GetSelection(PromptSelectionOptions options) => GetSelection(options, null);
-
-        public PromptSelectionResult GetSelection(SelectionFilter filter) => GetSelection(new PromptSelectionOptions(), filter);
 
         // Lines of points (pick), "W x1,y1 x2,y2", "C x1,y1 x2,y2" or "ALL", ended by an empty line; keywords raise KeywordInput.
         public PromptSelectionResult GetSelection(PromptSelectionOptions options, SelectionFilter filter)
@@ -809,10 +801,6 @@ namespace ZwSoft.ZwCAD.EditorInput
         public PromptSelectionResult SelectAll() => SelectAll(null);
 
         public PromptSelectionResult SelectAll(SelectionFilter filter) => PromptSelectionResult.From(Selector.Filtered(Selector.Candidates(Database), filter));
-
-        public PromptSelectionResult SelectWindow(Point3d pt1, Point3d pt2) => SelectWindow(pt1, pt2, null);
-
-        public PromptSelectionResult SelectWindow(Point3d pt1, Point3d pt2, SelectionFilter filter) => PromptSelectionResult.From(Selector.Filtered(Selector.Window(Database, pt1, pt2), filter));
 
         public PromptSelectionResult SelectCrossingWindow(Point3d pt1, Point3d pt2) => SelectCrossingWindow(pt1, pt2, null);
 
