@@ -4,14 +4,14 @@ using ZwSoft.ZwCAD.DatabaseServices;
 namespace ZWLibrary
 {
     // The block table of the working drawing. Reads go through the transaction in progress (the top one),
-    // or through a short transaction of their own when none is open.
+    // or through a short transaction of their own when none is open (InTopTransaction).
     public static class Blocks
     {
         public static bool Has(string blockName) =>
-            !string.IsNullOrEmpty(blockName) && Read(tr => Table(tr).Has(blockName));
+            !string.IsNullOrEmpty(blockName) && InTopTransaction(tr => Table(tr).Has(blockName));
 
         // the block definition named so, open for read in the transaction in progress; null if there is none
-        public static BlockTableRecord ByName(string name) => Read(tr => ByName(name, tr));
+        public static BlockTableRecord ByName(string name) => InTopTransaction(tr => ByName(name, tr));
 
         public static BlockTableRecord ByName(string name, Transaction tr)
         {
@@ -28,14 +28,16 @@ namespace ZWLibrary
 
         private static BlockTable Table(Transaction tr) => (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead);
 
-        private static T Read<T>(Func<Transaction, T> read)
+        // the work done in the working drawing's transaction in progress (the top one), or, when none is open,
+        // in a short transaction of its own, committed when the work succeeds
+        internal static T InTopTransaction<T>(Func<Transaction, T> work)
         {
             var top = db.TransactionManager.TopTransaction;
             if (top != null)
-                return read(top);
+                return work(top);
             using (var tr = db.TransactionManager.StartTransaction())
             {
-                var result = read(tr);
+                var result = work(tr);
                 tr.Commit();
                 return result;
             }

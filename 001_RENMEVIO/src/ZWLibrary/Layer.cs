@@ -7,19 +7,8 @@ namespace ZWLibrary
     {
         // The layer, created if missing, open for write in the current (top) transaction so that the caller can set
         // its properties; with no transaction running, it is created in a transaction of its own.
-        public static LayerTableRecord GetOrCreate(string name)
-        {
-            var db = HostApplicationServices.WorkingDatabase;
-            var top = db.TransactionManager.TopTransaction;
-            if (top != null) return GetOrCreate(name, db, top);
-
-            using (var tr = db.TransactionManager.StartTransaction())
-            {
-                var layer = GetOrCreate(name, db, tr);
-                tr.Commit();
-                return layer;
-            }
-        }
+        public static LayerTableRecord GetOrCreate(string name) =>
+            Blocks.InTopTransaction(tr => GetOrCreate(name, HostApplicationServices.WorkingDatabase, tr));
 
         private static LayerTableRecord GetOrCreate(string name, Database db, Transaction tr)
         {

@@ -24,41 +24,27 @@ namespace ZWLibrary
 
         // union of the entities' extents, read in the transaction in progress (or a short one of its own);
         // an empty box when there are no entities
-        public static Extents3d GeometricExtents(this ObjectIdCollection ids)
+        public static Extents3d GeometricExtents(this ObjectIdCollection ids) => Blocks.InTopTransaction(tr =>
         {
-            var db = HostApplicationServices.WorkingDatabase;
-            var top = db.TransactionManager.TopTransaction;
-            var tr = top ?? db.TransactionManager.StartTransaction();
-            try
+            Extents3d? extents = null;
+            foreach (ObjectId id in ids)
             {
-                Extents3d? extents = null;
-                foreach (ObjectId id in ids)
+                if (id.IsNull || id.IsErased || !(tr.GetObject(id, OpenMode.ForRead) is Entity entity))
+                    continue;
+                var box = entity.GeometricExtents;
+                if (extents.HasValue)
                 {
-                    if (id.IsNull || id.IsErased || !(tr.GetObject(id, OpenMode.ForRead) is Entity entity))
-                        continue;
-                    var box = entity.GeometricExtents;
-                    if (extents.HasValue)
-                    {
-                        var grown = extents.Value;
-                        grown.AddExtents(box);
-                        extents = grown;
-                    }
-                    else
-                    {
-                        extents = box;
-                    }
+                    var grown = extents.Value;
+                    grown.AddExtents(box);
+                    extents = grown;
                 }
-                return extents ?? new Extents3d();
-            }
-            finally
-            {
-                if (top == null)
+                else
                 {
-                    tr.Commit();
-                    tr.Dispose();
+                    extents = box;
                 }
             }
-        }
+            return extents ?? new Extents3d();
+        });
 
         // adds every id of source (AddRange)
         public static void Add(this ObjectIdCollection target, ObjectIdCollection source)
