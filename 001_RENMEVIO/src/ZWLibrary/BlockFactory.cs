@@ -29,12 +29,9 @@ namespace ZWLibrary
             var ids = new ObjectIdCollection();
             foreach (ObjectId id in source)
                 ids.Add(id);
-            if (ids.Count == 0)
-                return ErrorStatus.OK;
             try
             {
-                using (var mapping = new IdMapping())
-                    target.Database.DeepCloneObjects(ids, target.ObjectId, mapping, false);
+                new BlockDef(target.ObjectId).Insert(ids, tr);
                 return ErrorStatus.OK;
             }
             catch (ZwSoft.ZwCAD.Runtime.Exception exception)
