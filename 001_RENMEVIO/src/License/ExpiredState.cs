@@ -3,6 +3,5 @@ namespace License
     /// <summary>the licence has ended</summary>
     public class ExpiredState : LicenseStateComponent
     {
-        public override bool IsActive => false;
     }
 }

@@ -3,6 +3,5 @@ namespace License
     /// <summary>the licence is still valid but ends soon</summary>
     public class ExpiringState : LicenseStateComponent
     {
-        public override bool IsActive => true;
     }
 }
