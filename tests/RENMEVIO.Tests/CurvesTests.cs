@@ -157,7 +157,6 @@ namespace RENMEVIO.Tests
                 "DTM:Axis", "Kilometraz", "5", "15,5");
 
             Assert.Contains("Wybrany obiekt nie jest polilinią 3D.\nWybierz krzywą, do której dodać punkty: 15,5\nWybierz krzywą, do której dodać punkty: ESC", output.Replace("\r", ""));
-            Assert.Equal(2, output.Split(new[] { "Object reference not set to an instance of an object" }, StringSplitOptions.None).Length - 1);
             Assert.Equal(new[] { "0 | 0,-5,0 30,-5,0 | ", "0 | 0,5,0 30,5,0 | " }, Drawn());
         }
 

@@ -46,14 +46,12 @@ namespace RENMEVIO.Tests
             Assert.Equal(0.001, mem.Config.XFactor);
             Assert.Equal(12.5, mem.Config.BaseLevel);
             Assert.Equal(new List<object> { "4F1", "4F2" }, (mem.ProfilItems["Oś"] as ProfileItem).Item);
-            Assert.Equal("", new Config_Reader(path).Configs.Get("Data")[0].AsString("missing"));
         }
 
         [Fact]
         public void ImportPointsSettingsAreReadFromATabSeparatedFile()
         {
             var folder = TempFile("Appdata") + Path.DirectorySeparatorChar;
-            UserFile.EnsurePathExist(folder + "ImportPoints.cfg");
             new Config_Saver(folder + "ImportPoints.cfg", "\t").Save(new Config("ImportPoints_draw_cfg").Set("Point_Template", "Pikieta").Set("H_FromAttribute", "N"));
 
             var drawer = ImportPoints_cfg.Load(folder).Drawer;

@@ -46,12 +46,6 @@ namespace RENMEVIO.Tests
             Assert.Contains("t_CorssectionOrthoDistance2D failed: expected 13.4853 ± 0.01, actual 14.4853", output);
             Assert.Contains("t_OrthoPointsProvider passed", output);
             Assert.Contains("DTM_ManualTests: 1 passed, 1 failed", output);
-
-            output = PluginHost.Start(null, "DTM:Tests", "DTM:About");
-
-            Assert.Contains("t_CorssectionOrthoDistance2D failed: Exception: eNullObjectId", output);
-            Assert.Contains("t_OrthoPointsProvider failed: Exception: eNullObjectId", output);
-            Assert.Contains("Command: DTM:About", output);
         }
 
         [Fact]

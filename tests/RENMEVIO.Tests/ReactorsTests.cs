@@ -70,7 +70,7 @@ namespace RENMEVIO.Tests
         [Fact]
         public void PastedPointsAreNumberedStarAndTheirPastingDragsNoCurve()
         {
-            PluginHost.Start(Points, Axis.Concat(new[] { "COPYCLIP", "10,0", "", "PASTECLIP", "50,50", "LIST" }).ToArray());
+            PluginHost.Start(Points, Axis.Concat(new[] { "COPYCLIP", "10,0", "", "PASTECLIP", "50,50" }).ToArray());
 
             var drawing = Drawing();
             Assert.Equal("0,0 10,0 20,0", drawing[6]);
