@@ -1,5 +1,5 @@
 // Stand-in for ZWCAD: the editor (ZwSoft.ZwCAD.EditorInput). Prompts are answered from the host's input, line by line
-// (see shared/DESIGN.md, host protocol); selection, filters, PointMonitor and jigs work on the in-memory drawing.
+// (see README.md, Start); selection, filters, PointMonitor and jigs work on the in-memory drawing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
