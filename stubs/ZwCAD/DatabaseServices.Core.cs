@@ -219,24 +219,15 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
     public sealed class IdPair
     {
-        internal IdPair(ObjectId key, ObjectId value, bool isCloned, bool isPrimary, bool isOwnerXlated)
+        internal IdPair(ObjectId key, ObjectId value)
         {
             Key = key;
             Value = value;
-            IsCloned = isCloned;
-            IsPrimary = isPrimary;
-            IsOwnerXlated = isOwnerXlated;
         }
 
         internal ObjectId Key { get; }
 
         public ObjectId Value { get; }
-
-        internal bool IsCloned { get; }
-
-        internal bool IsPrimary { get; }
-
-        internal bool IsOwnerXlated { get; }
     }
 
     // Source id -> clone id, filled by Database.DeepCloneObjects / WblockCloneObjects.
@@ -296,20 +287,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public DBObject DBObject { get; }
     }
 
-    public class ObjectErasedEventArgs : ObjectEventArgs
-    {
-        internal ObjectErasedEventArgs(DBObject obj, bool erased)
-            : base(obj)
-        {
-            Erased = erased;
-        }
-
-        public bool Erased { get; }
-    }
-
     public delegate void ObjectEventHandler(object sender, ObjectEventArgs e);
-
-    public delegate void ObjectErasedEventHandler(object sender, ObjectErasedEventArgs e);
 
     public enum OpenMode
     {
@@ -487,155 +465,10 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
     public enum DxfCode
     {
-        Invalid = -9999,
-        XDictionary = -6,
-        PReactors = -5,
         Operator = -4,
-        XDataStart = -3,
-        FirstEntityId = -2,
-        HeaderId = -2,
-        End = -1,
         Start = 0,
-        Text = 1,
-        XRefPath = 1,
-        ShapeName = 2,
-        BlockName = 2,
-        AttributeTag = 2,
-        SymbolTableName = 2,
-        MlineStyleName = 2,
-        SymbolTableRecordName = 2,
-        AttributePrompt = 3,
-        DimStyleName = 3,
-        LinetypeProse = 3,
-        TextFontFile = 3,
-        Description = 3,
-        DimPostString = 3,
-        TextBigFontFile = 4,
-        DimensionAlternativePrefixSuffix = 4,
-        CLShapeName = 4,
-        SymbolTableRecordComments = 4,
-        Handle = 5,
-        DimensionBlock = 5,
-        LinetypeName = 6,
-        DimBlk1 = 6,
-        TextStyleName = 7,
-        DimBlk2 = 7,
         LayerName = 8,
-        CLShapeText = 9,
-        XCoordinate = 10,
-        YCoordinate = 20,
-        ZCoordinate = 30,
-        Elevation = 38,
-        Thickness = 39,
-        Real = 40,
-        TxtSize = 40,
-        ViewportHeight = 40,
-        TxtStyleXScale = 41,
-        ViewWidth = 41,
-        ViewportAspect = 41,
-        TxtStylePSize = 42,
-        ViewLensLength = 42,
-        ViewFrontClip = 43,
-        ViewBackClip = 44,
-        ShapeXOffset = 44,
-        ViewHeight = 45,
-        ShapeYOffset = 45,
-        ShapeScale = 46,
-        PixelScale = 47,
-        LinetypeScale = 48,
-        DashLength = 49,
-        MlineOffset = 49,
-        LinetypeElement = 49,
-        Angle = 50,
-        ViewportSnapAngle = 50,
-        ViewportTwist = 51,
-        Visibility = 60,
-        LayerLinetype = 61,
-        Color = 62,
-        HasSubentities = 66,
-        ViewportVisibility = 67,
-        ViewportActive = 68,
-        ViewportNumber = 69,
-        Int16 = 70,
-        ViewMode = 71,
-        TxtStyleFlags = 71,
-        RegAppFlags = 71,
-        CircleSides = 72,
-        LinetypeAlign = 72,
-        ViewportZoom = 73,
-        LinetypePdc = 73,
-        ViewportIcon = 74,
-        ViewportSnap = 75,
-        ViewportGrid = 76,
-        ViewportSnapStyle = 77,
-        ViewportSnapPair = 78,
-        Int32 = 90,
-        Subclass = 100,
-        EmbeddedObjectStart = 101,
-        ControlString = 102,
-        DimVarHandle = 105,
-        UcsOrg = 110,
-        UcsOrientationX = 111,
-        UcsOrientationY = 112,
-        XReal = 140,
-        ViewBrightness = 141,
-        ViewContrast = 142,
-        Int64 = 160,
-        XInt16 = 170,
-        NormalX = 210,
-        NormalY = 220,
-        NormalZ = 230,
-        XXInt16 = 270,
-        Int8 = 280,
-        RenderMode = 281,
-        Bool = 290,
-        XTextString = 300,
-        BinaryChunk = 310,
-        ArbitraryHandle = 320,
-        SoftPointerId = 330,
-        HardPointerId = 340,
-        SoftOwnershipId = 350,
-        HardOwnershipId = 360,
-        LineWeight = 370,
-        PlotStyleNameType = 380,
-        PlotStyleNameId = 390,
-        ExtendedInt16 = 400,
-        LayoutName = 410,
-        ColorRgb = 420,
-        ColorName = 430,
-        Alpha = 440,
-        GradientObjType = 450,
-        GradientPatType = 451,
-        GradientTintType = 452,
-        GradientColCount = 453,
-        GradientAngle = 460,
-        GradientShift = 461,
-        GradientTintVal = 462,
-        GradientColVal = 463,
-        GradientName = 470,
-        Comment = 999,
         ExtendedDataAsciiString = 1000,
         ExtendedDataRegAppName = 1001,
-        ExtendedDataControlString = 1002,
-        ExtendedDataLayerName = 1003,
-        ExtendedDataBinaryChunk = 1004,
-        ExtendedDataHandle = 1005,
-        ExtendedDataXCoordinate = 1010,
-        ExtendedDataWorldXCoordinate = 1011,
-        ExtendedDataWorldXDisp = 1012,
-        ExtendedDataWorldXDir = 1013,
-        ExtendedDataYCoordinate = 1020,
-        ExtendedDataWorldYCoordinate = 1021,
-        ExtendedDataWorldYDisp = 1022,
-        ExtendedDataWorldYDir = 1023,
-        ExtendedDataZCoordinate = 1030,
-        ExtendedDataWorldZCoordinate = 1031,
-        ExtendedDataWorldZDisp = 1032,
-        ExtendedDataWorldZDir = 1033,
-        ExtendedDataReal = 1040,
-        ExtendedDataDist = 1041,
-        ExtendedDataScale = 1042,
-        ExtendedDataInteger16 = 1070,
-        ExtendedDataInteger32 = 1071,
     }
 }
