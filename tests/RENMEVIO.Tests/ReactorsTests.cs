@@ -70,12 +70,14 @@ namespace RENMEVIO.Tests
         [Fact]
         public void PastedPointsAreNumberedStarAndTheirPastingDragsNoCurve()
         {
-            PluginHost.Start(Points, Axis.Concat(new[] { "COPYCLIP", "10,0", "", "PASTECLIP", "50,50" }).ToArray());
+            var output = PluginHost.Start(Points, Axis.Concat(new[] { "COPYCLIP", "10,0", "", "PASTECLIP", "50,50", "LIST" }).ToArray());
 
             var drawing = Drawing();
             Assert.Equal("0,0 10,0 20,0", drawing[6]);
             Assert.Equal("NUMER=2 H=101.0 Nr=2 H=101.0", drawing[1]);
             Assert.Equal("NUMER=* H=101.0 Nr=* H=101", drawing[7]);
+            // already so when the paste has ended, before the next command
+            Assert.Contains("xdata 1000: Nr=*", output);
         }
 
         [Fact]
