@@ -61,15 +61,12 @@ namespace ZwSoft.ZwCAD.ApplicationServices
 
     public sealed class Document
     {
-        internal Document(Database db, string fileName)
+        internal Document(Database db)
         {
             Database = db;
-            FileName = fileName;
             Editor = new Editor(this);
             TransactionManager = new TransactionManager(db);
         }
-
-        internal string FileName { get; set; }
 
         public Database Database { get; }
 

@@ -26,10 +26,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         public override int GetHashCode() => Value.GetHashCode();
 
-        public static bool operator ==(Handle a, Handle b) => a.Value == b.Value;
-
-        public static bool operator !=(Handle a, Handle b) => a.Value != b.Value;
-
         public override string ToString() => Value.ToString("X", CultureInfo.InvariantCulture);
 
         internal static bool TryParse(string text, out long value) =>
@@ -118,10 +114,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         public override int GetHashCode() => TypeCode ^ (Value?.GetHashCode() ?? 0);
 
-        public static bool operator ==(TypedValue a, TypedValue b) => a.Equals(b);
-
-        public static bool operator !=(TypedValue a, TypedValue b) => !a.Equals(b);
-
         public override string ToString() =>
             "(" + TypeCode.ToString(CultureInfo.InvariantCulture) + "," + Convert.ToString(Value, CultureInfo.InvariantCulture) + ")";
     }
@@ -147,10 +139,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public ResultBufferEnumerator GetEnumerator() => new ResultBufferEnumerator(_values.ToArray());
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
-        internal List<TypedValue> Values => _values;
-
-        internal ResultBuffer Copy() => new ResultBuffer(_values.ToArray());
 
         public override string ToString() => "(" + string.Join(" ", _values.Select(v => v.ToString())) + ")";
     }
@@ -200,10 +188,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
 
-        public static bool operator ==(Scale3d a, Scale3d b) => a.Equals(b);
-
-        public static bool operator !=(Scale3d a, Scale3d b) => !a.Equals(b);
-
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0},{1},{2})", X, Y, Z);
     }
 
@@ -231,10 +215,9 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     }
 
     // Source id -> clone id, filled by Database.DeepCloneObjects / WblockCloneObjects.
-    public class IdMapping : DisposableWrapper, IEnumerable
+    public class IdMapping : DisposableWrapper
     {
         private readonly Dictionary<ObjectId, IdPair> _pairs = new Dictionary<ObjectId, IdPair>();
-        private readonly List<IdPair> _order = new List<IdPair>();
 
         public IdMapping()
         {
@@ -252,18 +235,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             }
         }
 
-        internal void Add(IdPair pair)
-        {
-            if (!_pairs.ContainsKey(pair.Key))
-            {
-                _order.Add(pair);
-            }
-            else
-            {
-                _order[_order.FindIndex(p => p.Key == pair.Key)] = pair;
-            }
-            _pairs[pair.Key] = pair;
-        }
+        internal void Add(IdPair pair) => _pairs[pair.Key] = pair;
 
         internal bool Contains(ObjectId key) => _pairs.ContainsKey(key);
 
@@ -273,8 +245,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             value = found ? pair.Value : ObjectId.Null;
             return found;
         }
-
-        public IEnumerator GetEnumerator() => _order.ToList().GetEnumerator();
     }
 
     public class ObjectEventArgs : EventArgs
@@ -293,181 +263,95 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     {
         ForRead = 0,
         ForWrite = 1,
-        ForNotify = 2,
     }
 
     public enum FileOpenMode
     {
-        OpenForReadAndReadShare = 1,
-        OpenForReadAndWriteNoShare = 2,
         OpenForReadAndAllShare = 3,
-        OpenTryForReadShare = 4,
     }
 
     public enum DuplicateRecordCloning
     {
-        NotApplicable = 0,
         Ignore = 1,
         Replace = 2,
-        XrefMangleName = 3,
         MangleName = 4,
-        UnmangleName = 5,
     }
 
     public enum Poly3dType
     {
         SimplePoly = 0,
-        QuadSplinePoly = 1,
-        CubicSplinePoly = 2,
     }
 
     public enum LineWeight
     {
-        ByLineWeightDefault = -3,
         ByBlock = -2,
         ByLayer = -1,
-        LineWeight000 = 0,
-        LineWeight005 = 5,
-        LineWeight009 = 9,
-        LineWeight013 = 13,
-        LineWeight015 = 15,
-        LineWeight018 = 18,
-        LineWeight020 = 20,
-        LineWeight025 = 25,
-        LineWeight030 = 30,
-        LineWeight035 = 35,
-        LineWeight040 = 40,
         LineWeight050 = 50,
-        LineWeight053 = 53,
-        LineWeight060 = 60,
-        LineWeight070 = 70,
-        LineWeight080 = 80,
-        LineWeight090 = 90,
-        LineWeight100 = 100,
-        LineWeight106 = 106,
-        LineWeight120 = 120,
-        LineWeight140 = 140,
-        LineWeight158 = 158,
-        LineWeight200 = 200,
-        LineWeight211 = 211,
     }
 
     public enum FlowDirection
     {
-        NotSet = 0,
-        LeftToRight = 1,
-        RightToLeft = 2,
-        TopToBottom = 3,
-        BottomToTop = 4,
         ByStyle = 5,
     }
 
     public enum LeaderType
     {
-        InVisibleLeader = 0,
         StraightLeader = 1,
-        SplineLeader = 2,
     }
 
     public enum TextAttachmentDirection
     {
         AttachmentHorizontal = 0,
-        AttachmentVertical = 1,
     }
 
     public enum TextAngleType
     {
-        InsertAngle = 0,
         HorizontalAngle = 1,
-        AlwaysRightReadingAngle = 2,
     }
 
     public enum AngleConstraint
     {
         DegreesAny = 0,
-        Degrees015 = 1,
-        Degrees030 = 2,
-        Degrees045 = 3,
-        Degrees060 = 4,
-        Degrees090 = 6,
-        DegreesHorz = 12,
     }
 
     public enum BlockConnectionType
     {
         ConnectExtents = 0,
-        ConnectBase = 1,
     }
 
     public enum DrawLeaderOrderType
     {
         DrawLeaderHeadFirst = 0,
-        DrawLeaderTailFirst = 1,
     }
 
     public enum TextAlignmentType
     {
         LeftAlignment = 0,
-        CenterAlignment = 1,
-        RightAlignment = 2,
     }
 
     public enum TextAttachmentType
     {
-        AttachmentTopOfTop = 0,
-        AttachmentMiddleOfTop = 1,
         AttachmentMiddle = 2,
-        AttachmentMiddleOfBottom = 3,
-        AttachmentBottomOfBottom = 4,
         AttachmentBottomLine = 5,
-        AttachmentBottomOfTopLine = 6,
-        AttachmentBottomOfTop = 7,
-        AttachmentAllLine = 8,
-        AttachmentCenter = 9,
-        AttachmentLinedCenter = 10,
     }
 
     public enum AttachmentPoint
     {
         TopLeft = 1,
-        TopCenter = 2,
-        TopRight = 3,
         MiddleLeft = 4,
         MiddleCenter = 5,
-        MiddleRight = 6,
-        BottomLeft = 7,
-        BottomCenter = 8,
-        BottomRight = 9,
         BaseLeft = 10,
-        BaseCenter = 11,
-        BaseRight = 12,
-        BaseAlign = 13,
-        BottomAlign = 14,
-        MiddleAlign = 15,
-        TopAlign = 16,
-        BaseFit = 17,
-        BottomFit = 18,
-        MiddleFit = 19,
-        TopFit = 20,
-        BaseMid = 21,
-        BottomMid = 22,
-        MiddleMid = 23,
-        TopMid = 24,
     }
 
     public enum ContentType
     {
-        NoneContent = 0,
-        BlockContent = 1,
         MTextContent = 2,
-        ToleranceContent = 3,
     }
 
     public enum DxfCode
     {
         Operator = -4,
         Start = 0,
-        LayerName = 8,
         ExtendedDataAsciiString = 1000,
         ExtendedDataRegAppName = 1001,
     }

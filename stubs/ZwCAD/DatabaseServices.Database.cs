@@ -52,8 +52,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         internal BlockTableRecord ModelSpaceRecord { get; private set; }
 
-        internal string FileName { get; set; }
-
         public ObjectId BlockTableId => BlockTable.ObjectId;
 
         public ObjectId LayerTableId => LayerTable.ObjectId;
@@ -330,7 +328,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         {
             var path = ExistingPath(fileName) ?? throw new Runtime.Exception(ErrorStatus.FileNotFound, "eFileNotFound: " + fileName);
             DrawingFile.Read(this, path);
-            FileName = fileName;
         }
 
         // The path as given, or with Windows separators turned into '/' when that names a file (the plug-in builds
@@ -357,11 +354,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                 : null;
         }
 
-        internal void SaveToFile(string path)
-        {
-            DrawingFile.Write(this, path);
-            FileName = path;
-        }
+        internal void SaveToFile(string path) => DrawingFile.Write(this, path);
 
         // ----- cloning -----
 

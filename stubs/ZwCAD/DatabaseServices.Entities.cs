@@ -44,12 +44,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         public ObjectId LinetypeId
         {
-            get
-            {
-                var db = Db ?? HostApplicationServices.WorkingDatabase;
-                var record = db?.LinetypeTable.Find(_linetype);
-                return record?.ObjectId ?? ObjectId.Null;
-            }
             set
             {
                 if (value.Target is LinetypeTableRecord record)
@@ -275,8 +269,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             }
             return pts[0];
         }
-
-        internal double StartParam => 0;
 
         // Parameter = vertex index (+ fraction along the following segment).
         public double EndParam => Math.Max(0, Segments().Count);
@@ -531,10 +523,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     {
         private Point3d _position;
 
-        public PolylineVertex3d()
-        {
-        }
-
         public PolylineVertex3d(Point3d point)
         {
             _position = point;
@@ -673,10 +661,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     {
         private Point3d _start;
         private Point3d _end;
-
-        public Line()
-        {
-        }
 
         public Line(Point3d pointer1, Point3d pointer2)
         {
@@ -1432,8 +1416,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             Line(leaderLineIndex);
             return LineLeader[leaderLineIndex];
         }
-
-        internal Vector3d GetDogleg(int leaderIndex) => Doglegs[CheckLeader(leaderIndex)];
 
         public void SetDogleg(int leaderIndex, Vector3d dogleg) => Doglegs[CheckLeader(leaderIndex)] = dogleg.GetNormal();
 

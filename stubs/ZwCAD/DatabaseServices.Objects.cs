@@ -152,7 +152,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         }
 
         // A non-resident deep copy, xdata included.
-        public override object Clone() => CloneDetached(false);
+        public object Clone() => CloneDetached(false);
 
         // The objects this one owns (become resident, are erased and cloned with it).
         internal virtual IEnumerable<DBObject> OwnedObjects() => Enumerable.Empty<DBObject>();

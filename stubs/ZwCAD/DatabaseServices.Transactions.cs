@@ -41,8 +41,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false, false);
 
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => GetObject(id, mode, openErased, false);
-
         // Returns the object itself (its concrete class); ForWrite raises ObjectOpenedForModify the first time in a transaction.
         private DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
         {

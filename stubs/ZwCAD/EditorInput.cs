@@ -1,7 +1,6 @@
 // Stand-in for ZWCAD: the editor (ZwSoft.ZwCAD.EditorInput). Prompts are answered from the host's input, line by line
 // (see README.md, Start); selection, filters, PointMonitor and jigs work on the in-memory drawing.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -47,7 +46,7 @@ namespace ZwSoft.ZwCAD.EditorInput
 
     public delegate void SelectionTextInputEventHandler(object sender, SelectionTextInputEventArgs e);
 
-    public class KeywordCollection : IEnumerable
+    public class KeywordCollection
     {
         private readonly List<KeyValuePair<string, string>> _keywords = new List<KeyValuePair<string, string>>();
 
@@ -60,8 +59,6 @@ namespace ZwSoft.ZwCAD.EditorInput
         public void Add(string globalName, string localName) => _keywords.Add(new KeyValuePair<string, string>(globalName, localName));
 
         public string GetDisplayString(bool showNoDefault) => _keywords.Count == 0 ? "" : "[" + string.Join("/", _keywords.Select(k => k.Value)) + "]";
-
-        public IEnumerator GetEnumerator() => _keywords.Select(k => k.Key).GetEnumerator();
 
         internal int Count => _keywords.Count;
 
@@ -253,17 +250,14 @@ namespace ZwSoft.ZwCAD.EditorInput
 
         public event SelectionTextInputEventHandler KeywordInput;
 
-        internal void OnKeywordInput(string input) => KeywordInput?.Invoke(this, new SelectionTextInputEventArgs(input));
+        internal void OnKeywordInput() => KeywordInput?.Invoke(this, new SelectionTextInputEventArgs());
     }
 
     public class SelectionTextInputEventArgs : EventArgs
     {
-        internal SelectionTextInputEventArgs(string input)
+        internal SelectionTextInputEventArgs()
         {
-            Text = input;
         }
-
-        internal string Text { get; }
     }
 
     public abstract class JigPromptOptions : PromptOptions
@@ -362,7 +356,7 @@ namespace ZwSoft.ZwCAD.EditorInput
         public SelectionSet Value { get; }
     }
 
-    public abstract class SelectionSet : IEnumerable
+    public abstract class SelectionSet
     {
         internal SelectionSet()
         {
@@ -371,8 +365,6 @@ namespace ZwSoft.ZwCAD.EditorInput
         public abstract int Count { get; }
 
         public abstract ObjectId[] GetObjectIds();
-
-        public abstract IEnumerator GetEnumerator();
     }
 
     internal sealed class HostSelectionSet : SelectionSet
@@ -387,8 +379,6 @@ namespace ZwSoft.ZwCAD.EditorInput
         public override int Count => _ids.Count;
 
         public override ObjectId[] GetObjectIds() => _ids.ToArray();
-
-        public override IEnumerator GetEnumerator() => _ids.GetEnumerator();
     }
 
     public sealed class SelectionFilter
@@ -481,13 +471,10 @@ namespace ZwSoft.ZwCAD.EditorInput
             _editor = editor;
         }
 
-        internal int Acquired { get; private set; }
-
         internal PromptStatus LastStatus { get; private set; } = PromptStatus.OK;
 
         public override PromptPointResult AcquirePoint(JigPromptPointOptions options)
         {
-            Acquired++;
             var message = string.IsNullOrEmpty(options?.Message) ? "Specify point:" : options.PromptText;
             while (true)
             {
@@ -780,7 +767,7 @@ namespace ZwSoft.ZwCAD.EditorInput
                     var keyword = options.Keywords.Match(line);
                     if (keyword != null)
                     {
-                        options.OnKeywordInput(keyword);
+                        options.OnKeywordInput();
                         continue;
                     }
                     WriteLine("*Invalid selection*");

@@ -42,10 +42,6 @@ namespace ZwSoft.ZwCAD.Geometry
 
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397);
 
-        public static bool operator ==(Point2d a, Point2d b) => a.Equals(b);
-
-        public static bool operator !=(Point2d a, Point2d b) => !a.Equals(b);
-
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0},{1})", X, Y);
     }
 
@@ -81,8 +77,6 @@ namespace ZwSoft.ZwCAD.Geometry
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
 
         public static Vector3d operator -(Point3d p, Point3d q) => new Vector3d(p.X - q.X, p.Y - q.Y, p.Z - q.Z);
-
-        public static Point3d operator *(Matrix3d m, Point3d p) => m.Apply(p);
 
         public bool Equals(Point3d other) => X == other.X && Y == other.Y && Z == other.Z;
 
@@ -122,8 +116,6 @@ namespace ZwSoft.ZwCAD.Geometry
 
         public bool IsZeroLength() => Length <= Tolerance.Global.EqualVector;
 
-        public bool IsEqualTo(Vector3d v) => (this - v).Length <= Tolerance.Global.EqualVector;
-
         public Vector3d GetNormal()
         {
             var length = Length;
@@ -146,29 +138,15 @@ namespace ZwSoft.ZwCAD.Geometry
 
         public Vector3d TransformBy(Matrix3d m) => m.Apply(this);
 
-        public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-
-        public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-
         public static Vector3d operator -(Vector3d a) => new Vector3d(-a.X, -a.Y, -a.Z);
 
         public static Vector3d operator *(Vector3d v, double d) => new Vector3d(v.X * d, v.Y * d, v.Z * d);
-
-        public static Vector3d operator *(double d, Vector3d v) => v * d;
-
-        public static Vector3d operator /(Vector3d v, double d) => new Vector3d(v.X / d, v.Y / d, v.Z / d);
-
-        public static Vector3d operator *(Matrix3d m, Vector3d v) => m.Apply(v);
 
         public bool Equals(Vector3d other) => X == other.X && Y == other.Y && Z == other.Z;
 
         public override bool Equals(object obj) => obj is Vector3d v && Equals(v);
 
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
-
-        public static bool operator ==(Vector3d a, Vector3d b) => a.Equals(b);
-
-        public static bool operator !=(Vector3d a, Vector3d b) => !a.Equals(b);
 
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0},{1},{2})", X, Y, Z);
     }
@@ -186,8 +164,6 @@ namespace ZwSoft.ZwCAD.Geometry
         private double[] M => _m ?? IdentityArray();
 
         private static double[] IdentityArray() => new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
-
-        public double this[int row, int column] => M[row * 4 + column];
 
         public static Matrix3d Identity => new Matrix3d(IdentityArray());
 
@@ -328,9 +304,6 @@ namespace ZwSoft.ZwCAD.Geometry
                 m[8] * v.X + m[9] * v.Y + m[10] * v.Z);
         }
 
-        // The uniform scale factor of the matrix (length of the transformed X axis).
-        internal double ScaleFactor => Apply(Vector3d.XAxis).Length;
-
         public bool Equals(Matrix3d other)
         {
             var a = M;
@@ -356,10 +329,6 @@ namespace ZwSoft.ZwCAD.Geometry
             }
             return hash;
         }
-
-        public static bool operator ==(Matrix3d a, Matrix3d b) => a.Equals(b);
-
-        public static bool operator !=(Matrix3d a, Matrix3d b) => !a.Equals(b);
     }
 
     public class Point3dCollection : System.Collections.ObjectModel.Collection<Point3d>

@@ -23,19 +23,14 @@ namespace ZwSoft.ZwCAD.Runtime
         public CommandMethodAttribute(string globalName, CommandFlags flags)
         {
             GlobalName = globalName;
-            Flags = flags;
         }
 
         public string GlobalName { get; }
-
-        public CommandFlags Flags { get; }
     }
 
     public interface IExtensionApplication
     {
         void Initialize();
-
-        void Terminate();
     }
 
     // Root of the wrappers. Dispose is harmless on database-resident objects.
@@ -80,8 +75,6 @@ namespace ZwSoft.ZwCAD.Runtime
                 return c;
             }
         }
-
-        public virtual object Clone() => MemberwiseClone();
     }
 
     public sealed class RXClass : RXObject
@@ -94,8 +87,6 @@ namespace ZwSoft.ZwCAD.Runtime
         internal Type Type { get; }
 
         internal string Name => "AcDb" + Type.Name;
-
-        public override object Clone() => this;
 
         public override string ToString() => Name;
     }
