@@ -9,11 +9,6 @@ namespace ZwSoft.ZwCAD.Colors
         ByBlock = 193,
         ByColor = 194,
         ByAci = 195,
-        ByPen = 196,
-        Foreground = 197,
-        LayerOff = 198,
-        LayerFrozen = 199,
-        None = 200,
     }
 
     // A value object: an ACI index (0 ByBlock, 1..255, 256 ByLayer) with the method that produced it.
@@ -50,8 +45,6 @@ namespace ZwSoft.ZwCAD.Colors
 
         internal bool IsByBlock => ColorMethod == ColorMethod.ByBlock;
 
-        internal bool IsByAci => ColorMethod == ColorMethod.ByAci || ColorMethod == ColorMethod.ByColor;
-
         public bool Equals(Color other) => !(other is null) && ColorMethod == other.ColorMethod && ColorIndex == other.ColorIndex;
 
         public override bool Equals(object obj) => Equals(obj as Color);
@@ -65,24 +58,7 @@ namespace ZwSoft.ZwCAD.Colors
         public override string ToString() => IsByLayer ? "BYLAYER" : IsByBlock ? "BYBLOCK" : ColorIndex.ToString();
     }
 
-    public struct Transparency : IEquatable<Transparency>
+    public struct Transparency
     {
-        public Transparency(byte alpha)
-        {
-            Alpha = alpha;
-        }
-
-        // 255 = opaque.
-        public byte Alpha { get; }
-
-        public bool Equals(Transparency other) => Alpha == other.Alpha;
-
-        public override bool Equals(object obj) => obj is Transparency t && Equals(t);
-
-        public override int GetHashCode() => Alpha;
-
-        public static bool operator ==(Transparency a, Transparency b) => a.Equals(b);
-
-        public static bool operator !=(Transparency a, Transparency b) => !a.Equals(b);
     }
 }

@@ -31,7 +31,6 @@
 //         </XData>
 //       </Polyline3d>
 //       <Polyline elevation="0" closed="false"> <Vertex point="0,0" bulge="0" /> <Vertex point="5,0" /> </Polyline>
-//       <DBText text="abc" position="0,0,0" alignmentPoint="0,0,0" height="2.5" rotation="0" />
 //       <MText contents="line 1\Pline 2" location="0,0,0" textHeight="2.5" width="0" rotation="0" attachment="TopLeft"
 //              backgroundFill="false" useBackgroundColor="false" backgroundFillColor="7" backgroundScaleFactor="1.5" />
 //       <BlockReference block="ZWGEO_PT" position="5,5,100" rotation="0" scale="1,1,1">
@@ -47,7 +46,7 @@
 //   </Drawing>
 //
 // Every entity element takes layer, color, linetype, linetypeScale, lineWeight (enum name) and visible, and an <XData>
-// child per application: items are (code, value): 1000-1005 text, 1010-1033 point, 1040-1042 real, 1070/1071 integer.
+// child per application: items are (code, value), the values read as text.
 // A <LeaderLine> may also stand directly in <MLeader> (leader 0). Entity layers missing from the layer list are added.
 // Missing defaults (layer 0, linetypes ByBlock/ByLayer/Continuous, regapp ACAD, style Standard) are added on reading.
 using System;
@@ -262,12 +261,10 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             Add(e, "height", mtext.Height == mtext.ActualHeight ? null : D(mtext.Height));
             Add(e, "rotation", mtext.Rotation == 0 ? null : D(mtext.Rotation));
             Add(e, "attachment", mtext.Attachment.ToString());
-            Add(e, "flowDirection", mtext.FlowDirection == FlowDirection.ByStyle ? null : mtext.FlowDirection.ToString());
             Add(e, "backgroundFill", mtext.BackgroundFill ? "true" : null);
             Add(e, "useBackgroundColor", mtext.UseBackgroundColor ? "true" : null);
             Add(e, "backgroundFillColor", mtext.BackgroundFillColor == null || mtext.BackgroundFillColor.ColorIndex == 7 ? null : ColorText(mtext.BackgroundFillColor));
             Add(e, "backgroundScaleFactor", mtext.BackgroundScaleFactor == 1.5 ? null : D(mtext.BackgroundScaleFactor));
-            Add(e, "backgroundTransparency", mtext.BackgroundTransparency.Alpha == 0 ? null : mtext.BackgroundTransparency.Alpha.ToString(Inv));
         }
 
         // One <XData app="..."> per application.
@@ -568,9 +565,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                         }
                         entity = lw;
                         break;
-                    case "dbtext":
-                        entity = ReadText(e, new DBText());
-                        break;
                     case "attributedefinition":
                         var definition = (AttributeDefinition)ReadText(e, new AttributeDefinition());
                         definition.Tag = Required(e, "tag");
@@ -662,17 +656,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                 {
                     mtext.Attachment = (AttachmentPoint)Parse(e, typeof(AttachmentPoint), attachment);
                 }
-                var flow = Attr(e, "flowDirection");
-                if (flow != null)
-                {
-                    mtext.FlowDirection = (FlowDirection)Parse(e, typeof(FlowDirection), flow);
-                }
                 mtext.BackgroundFillColor = ColorOf(e, "backgroundFillColor") ?? mtext.BackgroundFillColor;
-                var alpha = Attr(e, "backgroundTransparency");
-                if (alpha != null)
-                {
-                    mtext.BackgroundTransparency = new Transparency((byte)(int)Parse(e, typeof(int), alpha));
-                }
                 return mtext;
             }
 
@@ -766,7 +750,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                         }
                         var code = (int)Parse(item, typeof(int), Required(item, "code"));
                         var text = Attr(item, "value") ?? item.Value;
-                        values.Add(new TypedValue(code, XDataValue(item, code, text)));
+                        values.Add(new TypedValue(code, text));
                     }
                     if (!_db.RegAppTable.Has(app))
                     {
@@ -777,27 +761,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                 {
                     obj.XData = new ResultBuffer(values.ToArray());
                 }
-            }
-
-            private object XDataValue(XElement e, int code, string text)
-            {
-                if (code >= 1010 && code <= 1039)
-                {
-                    return ParsePoint(e, text);
-                }
-                if (code >= 1040 && code <= 1042)
-                {
-                    return Parse(e, typeof(double), text);
-                }
-                if (code == 1070)
-                {
-                    return (short)(int)Parse(e, typeof(int), text);
-                }
-                if (code == 1071)
-                {
-                    return (int)Parse(e, typeof(int), text);
-                }
-                return text;
             }
 
             // ----- attribute values -----
@@ -849,12 +812,8 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                         switch (text.ToLowerInvariant())
                         {
                             case "true":
-                            case "1":
-                            case "yes":
                                 return true;
                             case "false":
-                            case "0":
-                            case "no":
                                 return false;
                         }
                         throw new FormatException();
@@ -865,19 +824,12 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                     }
                     if (type == typeof(Color))
                     {
-                        switch (text.ToLowerInvariant())
-                        {
-                            case "bylayer":
-                                return Color.FromColorIndex(ColorMethod.ByLayer, 256);
-                            case "byblock":
-                                return Color.FromColorIndex(ColorMethod.ByBlock, 0);
-                        }
                         return Color.FromColorIndex(ColorMethod.ByAci, short.Parse(text, Inv));
                     }
                     if (type == typeof(Scale3d))
                     {
                         var parts = text.Split(',').Select(p => double.Parse(p, NumberStyles.Float, Inv)).ToArray();
-                        return parts.Length == 1 ? new Scale3d(parts[0]) : parts.Length == 3 ? new Scale3d(parts[0], parts[1], parts[2]) : throw new FormatException();
+                        return parts.Length == 3 ? new Scale3d(parts[0], parts[1], parts[2]) : throw new FormatException();
                     }
                 }
                 catch (System.Exception ex) when (ex is FormatException || ex is OverflowException || ex is ArgumentException || ex is Runtime.Exception)
