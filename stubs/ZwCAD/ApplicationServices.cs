@@ -98,11 +98,7 @@ namespace ZwSoft.ZwCAD.ApplicationServices
         {
         }
 
-        public Document MdiActiveDocument
-        {
-            get => _active;
-            set => Activate(value);
-        }
+        public Document MdiActiveDocument => _active;
 
         public event DocumentCollectionEventHandler DocumentCreated;
 
@@ -187,10 +183,6 @@ namespace ZwSoft.ZwCAD.ApplicationServices.Core
 
         public static object GetSystemVariable(string name)
         {
-            if (string.Equals(name, "CLAYER", StringComparison.OrdinalIgnoreCase))
-            {
-                return CurrentLayerName();
-            }
             if (name == null || !Variables.TryGetValue(name, out var value))
             {
                 throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput);
@@ -200,11 +192,6 @@ namespace ZwSoft.ZwCAD.ApplicationServices.Core
 
         public static void SetSystemVariable(string name, object value)
         {
-            if (string.Equals(name, "CLAYER", StringComparison.OrdinalIgnoreCase))
-            {
-                SetCurrentLayer(Convert.ToString(value, CultureInfo.InvariantCulture));
-                return;
-            }
             if (name == null || !Variables.TryGetValue(name, out var old))
             {
                 throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput);
@@ -221,10 +208,6 @@ namespace ZwSoft.ZwCAD.ApplicationServices.Core
             if (string.Equals(name, "DIMBLK", StringComparison.OrdinalIgnoreCase))
             {
                 var block = ((string)converted).Trim();
-                if (block == ".")
-                {
-                    block = "";
-                }
                 if (block.Length > 0)
                 {
                     EnsureArrowBlock(block);
@@ -235,40 +218,6 @@ namespace ZwSoft.ZwCAD.ApplicationServices.Core
         }
 
         private static Database ActiveDatabase => DocumentManager.MdiActiveDocument?.Database ?? HostApplicationServices.WorkingDatabase;
-
-        private static string CurrentLayerName()
-        {
-            var db = ActiveDatabase;
-            if (db == null)
-            {
-                return "0";
-            }
-            using (var tr = db.TransactionManager.StartTransaction())
-            {
-                var layer = tr.GetObject(db.Clayer, OpenMode.ForRead) as LayerTableRecord;
-                tr.Commit();
-                return layer?.Name ?? "0";
-            }
-        }
-
-        private static void SetCurrentLayer(string name)
-        {
-            var db = ActiveDatabase;
-            if (db == null)
-            {
-                throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput);
-            }
-            using (var tr = db.TransactionManager.StartTransaction())
-            {
-                var layers = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
-                if (!layers.Has(name))
-                {
-                    throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput);
-                }
-                db.Clayer = layers[name];
-                tr.Commit();
-            }
-        }
 
         // Setting DIMBLK to an arrowhead name ("_NONE", "_DOT", ...) creates its block definition if the drawing lacks it.
         private static void EnsureArrowBlock(string name)

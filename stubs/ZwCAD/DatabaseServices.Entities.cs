@@ -240,11 +240,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         internal virtual bool CurveClosed => false;
 
-        public virtual Point3d StartPoint
-        {
-            get => FirstPoint();
-            set => throw new Runtime.Exception(ErrorStatus.NotApplicable);
-        }
+        public virtual Point3d StartPoint => FirstPoint();
 
         public virtual Point3d EndPoint
         {
@@ -257,7 +253,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                 }
                 return CurveClosed ? pts[0] : pts[pts.Count - 1];
             }
-            set => throw new Runtime.Exception(ErrorStatus.NotApplicable);
         }
 
         private Point3d FirstPoint()
@@ -412,28 +407,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         internal override IList<Point3d> CurvePoints => Vertices.Select(v => v.Position).ToList();
 
         public double Length => CurveLength;
-
-        public override Point3d StartPoint
-        {
-            get => base.StartPoint;
-            set => MoveVertex(Vertices.FirstOrDefault(), value);
-        }
-
-        public override Point3d EndPoint
-        {
-            get => base.EndPoint;
-            set => MoveVertex(_closed ? Vertices.FirstOrDefault() : Vertices.LastOrDefault(), value);
-        }
-
-        private void MoveVertex(PolylineVertex3d v, Point3d p)
-        {
-            if (v == null)
-            {
-                throw new Runtime.Exception(ErrorStatus.InvalidInput);
-            }
-            Db?.TouchForWrite(v);
-            v.Position = p;
-        }
 
         // On a database-resident polyline the vertex becomes resident at once.
         public ObjectId AppendVertex(PolylineVertex3d vertexToAppend) => InsertAt(Vertices.Count, vertexToAppend);
@@ -616,18 +589,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             return index;
         }
 
-        public override Point3d StartPoint
-        {
-            get => base.StartPoint;
-            set => SetPointAt(0, new Point2d(value.X, value.Y));
-        }
-
-        public override Point3d EndPoint
-        {
-            get => base.EndPoint;
-            set => SetPointAt(_closed ? 0 : Points.Count - 1, new Point2d(value.X, value.Y));
-        }
-
         protected override void CopyCollections()
         {
             base.CopyCollections();
@@ -668,17 +629,9 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             _end = pointer2;
         }
 
-        public override Point3d StartPoint
-        {
-            get => _start;
-            set => _start = value;
-        }
+        public override Point3d StartPoint => _start;
 
-        public override Point3d EndPoint
-        {
-            get => _end;
-            set => _end = value;
-        }
+        public override Point3d EndPoint => _end;
 
         internal double Length => _start.DistanceTo(_end);
 
@@ -902,11 +855,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             set => _scale = value;
         }
 
-        public ObjectId BlockTableRecord
-        {
-            get => _block;
-            set => _block = value;
-        }
+        public ObjectId BlockTableRecord => _block;
 
         internal BlockTableRecord Definition => _block.Target as BlockTableRecord;
 

@@ -516,7 +516,7 @@ namespace ZwSoft.ZwCAD.EditorInput
 
         public Document Document { get; }
 
-        public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
+        public Matrix3d CurrentUserCoordinateSystem { get; } = Matrix3d.Identity;
 
         public event PointMonitorEventHandler PointMonitor;
 
@@ -672,11 +672,6 @@ namespace ZwSoft.ZwCAD.EditorInput
                     if (!options.AllowNegative && value < 0)
                     {
                         WriteLine("Value must be positive.");
-                        continue;
-                    }
-                    if (!options.AllowZero && value == 0)
-                    {
-                        WriteLine("Value must be nonzero.");
                         continue;
                     }
                     return new PromptDoubleResult(PromptStatus.OK, value);
