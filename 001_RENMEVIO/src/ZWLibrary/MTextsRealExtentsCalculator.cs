@@ -38,7 +38,7 @@ namespace ZWLibrary
         {
             var width = text.ActualWidth;
             var height = text.ActualHeight;
-            // the attachment point's place in the box, read from its name (TopLeft, MiddleCenter, BaseRight, ...)
+            // the attachment point's place in the box, read from its name (TopLeft, MiddleCenter, BaseLeft, ...)
             var attachment = text.Attachment.ToString();
             var left = attachment.Contains("Right") ? -width : attachment.Contains("Center") ? -width / 2 : 0;
             var bottom = attachment.StartsWith("Top") ? -height : attachment.StartsWith("Middle") ? -height / 2 : 0;
