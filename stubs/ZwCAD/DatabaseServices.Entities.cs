@@ -44,12 +44,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         public ObjectId LinetypeId
         {
-            get
-            {
-                var db = Db ?? HostApplicationServices.WorkingDatabase;
-                var record = db?.LinetypeTable.Find(_linetype);
-                return record?.ObjectId ?? ObjectId.Null;
-            }
             set
             {
                 if (value.Target is LinetypeTableRecord record)
@@ -246,11 +240,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         internal virtual bool CurveClosed => false;
 
-        public virtual Point3d StartPoint
-        {
-            get => FirstPoint();
-            set => throw new Runtime.Exception(ErrorStatus.NotApplicable);
-        }
+        public virtual Point3d StartPoint => FirstPoint();
 
         public virtual Point3d EndPoint
         {
@@ -263,7 +253,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
                 }
                 return CurveClosed ? pts[0] : pts[pts.Count - 1];
             }
-            set => throw new Runtime.Exception(ErrorStatus.NotApplicable);
         }
 
         private Point3d FirstPoint()
@@ -275,8 +264,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             }
             return pts[0];
         }
-
-        internal double StartParam => 0;
 
         // Parameter = vertex index (+ fraction along the following segment).
         public double EndParam => Math.Max(0, Segments().Count);
@@ -421,28 +408,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         public double Length => CurveLength;
 
-        public override Point3d StartPoint
-        {
-            get => base.StartPoint;
-            set => MoveVertex(Vertices.FirstOrDefault(), value);
-        }
-
-        public override Point3d EndPoint
-        {
-            get => base.EndPoint;
-            set => MoveVertex(_closed ? Vertices.FirstOrDefault() : Vertices.LastOrDefault(), value);
-        }
-
-        private void MoveVertex(PolylineVertex3d v, Point3d p)
-        {
-            if (v == null)
-            {
-                throw new Runtime.Exception(ErrorStatus.InvalidInput);
-            }
-            Db?.TouchForWrite(v);
-            v.Position = p;
-        }
-
         // On a database-resident polyline the vertex becomes resident at once.
         public ObjectId AppendVertex(PolylineVertex3d vertexToAppend) => InsertAt(Vertices.Count, vertexToAppend);
 
@@ -530,10 +495,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     public class PolylineVertex3d : Vertex
     {
         private Point3d _position;
-
-        public PolylineVertex3d()
-        {
-        }
 
         public PolylineVertex3d(Point3d point)
         {
@@ -628,18 +589,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             return index;
         }
 
-        public override Point3d StartPoint
-        {
-            get => base.StartPoint;
-            set => SetPointAt(0, new Point2d(value.X, value.Y));
-        }
-
-        public override Point3d EndPoint
-        {
-            get => base.EndPoint;
-            set => SetPointAt(_closed ? 0 : Points.Count - 1, new Point2d(value.X, value.Y));
-        }
-
         protected override void CopyCollections()
         {
             base.CopyCollections();
@@ -674,27 +623,15 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         private Point3d _start;
         private Point3d _end;
 
-        public Line()
-        {
-        }
-
         public Line(Point3d pointer1, Point3d pointer2)
         {
             _start = pointer1;
             _end = pointer2;
         }
 
-        public override Point3d StartPoint
-        {
-            get => _start;
-            set => _start = value;
-        }
+        public override Point3d StartPoint => _start;
 
-        public override Point3d EndPoint
-        {
-            get => _end;
-            set => _end = value;
-        }
+        public override Point3d EndPoint => _end;
 
         internal double Length => _start.DistanceTo(_end);
 
@@ -918,11 +855,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             set => _scale = value;
         }
 
-        public ObjectId BlockTableRecord
-        {
-            get => _block;
-            set => _block = value;
-        }
+        public ObjectId BlockTableRecord => _block;
 
         internal BlockTableRecord Definition => _block.Target as BlockTableRecord;
 
@@ -1432,8 +1365,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             Line(leaderLineIndex);
             return LineLeader[leaderLineIndex];
         }
-
-        internal Vector3d GetDogleg(int leaderIndex) => Doglegs[CheckLeader(leaderIndex)];
 
         public void SetDogleg(int leaderIndex, Vector3d dogleg) => Doglegs[CheckLeader(leaderIndex)] = dogleg.GetNormal();
 
