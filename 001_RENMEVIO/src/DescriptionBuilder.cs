@@ -207,20 +207,28 @@ namespace RENMEVIO.Services
                         CloneMLeaderStyle(Style, outStyle);
 
 
-                        ObjectIdCollection arrowIds = new ObjectIdCollection();
-                        arrowIds.Add(outStyle.ArrowSymbolId);
-
-                        IdMapping idMap = new IdMapping();
-                        sourceDb.WblockCloneObjects(arrowIds,
-                            db.BlockTableId,
-                            idMap,
-                            DuplicateRecordCloning.Replace,
-                            false);
-                        ObjectId newArrowId = idMap[arrowIds[0]].Value;
-                        if (newArrowId.IsValid)
+                        if (outStyle.ArrowSymbolId.IsNull)
                         {
+                            // the default arrowhead has no block to clone
+                            Style.ArrowSymbolId = ObjectId.Null;
+                        }
+                        else
+                        {
+                            ObjectIdCollection arrowIds = new ObjectIdCollection();
+                            arrowIds.Add(outStyle.ArrowSymbolId);
 
-                            Style.ArrowSymbolId = newArrowId;
+                            IdMapping idMap = new IdMapping();
+                            sourceDb.WblockCloneObjects(arrowIds,
+                                db.BlockTableId,
+                                idMap,
+                                DuplicateRecordCloning.Replace,
+                                false);
+                            ObjectId newArrowId = idMap[arrowIds[0]].Value;
+                            if (newArrowId.IsValid)
+                            {
+
+                                Style.ArrowSymbolId = newArrowId;
+                            }
                         }
 
 

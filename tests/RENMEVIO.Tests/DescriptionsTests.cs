@@ -33,9 +33,11 @@ namespace RENMEVIO.Tests
 
         private static string[] Lines(params string[][] parts) => parts.SelectMany(p => p).ToArray();
 
-        private static List<Description> Run(params string[] lines)
+        private static List<Description> Run(params string[] lines) => RunOn(Points, lines);
+
+        private static List<Description> RunOn(string drawing, params string[] lines)
         {
-            PluginHost.Start(Points, lines);
+            PluginHost.Start(drawing, lines);
             var db = Application.DocumentManager.MdiActiveDocument.Database;
             using (var tr = db.TransactionManager.StartTransaction())
             {
@@ -118,6 +120,30 @@ namespace RENMEVIO.Tests
                 Assert.True(d.Background);
                 Assert.Equal("ItemTag=RENMEVIO_Description", d.Tag);
             });
+        }
+
+        [Fact]
+        public void ImportDescriptionsGivesTheStyleTheDefaultArrowheadOfTheTemplatesStyle()
+        {
+            // the template's style without an arrow block (the default arrowhead), in a drawing whose current style has one
+            var template = Path.Combine(Path.GetDirectoryName(PluginHost.PluginPath), "Templates", "Descriptions", "RENMEVIO_Opisy.dwg");
+            var text = File.ReadAllText(template);
+            var drawing = Path.Combine(Path.GetTempPath(), "renmevio-tests", "kropka.dwg");
+            File.WriteAllText(drawing, File.ReadAllText(Points).Replace("<Drawing>", "<Drawing mleaderstyle=\"Kropka\"><Block name=\"_Dot\" /><MLeaderStyle name=\"Kropka\" arrowBlock=\"_Dot\" />"));
+            File.WriteAllText(template, text.Replace(" arrowBlock=\"_RENMEVIO_Arrow\"", ""));
+            List<Description> all;
+            try
+            {
+                using (new Dialogs(OpenFile(Workbook("kropka.xlsx", new[] { "Nr", "Opis" }, new[] { "2", "Rów" })), box => box.AcceptButton.PerformClick()))
+                    all = RunOn(drawing, "DTM:ImportDescriptions");
+            }
+            finally
+            {
+                File.WriteAllText(template, text);
+            }
+
+            Assert.Equal("RENMEVIO_Opisy", Assert.Single(all).Style);
+            Assert.Null(all[0].StyleArrow);
         }
 
         [Fact]
