@@ -89,14 +89,18 @@ namespace RENMEVIO.Tests
                     {
                         var mleaderStyle = xrefTr.GetObject(mleaderStylesDict.GetAt(styleName), OpenMode.ForRead) as MLeaderStyle;
                         Clone(newLocalMLeaderStyle, mleaderStyle);
-                        var ids = new ObjectIdCollection();
-                        ids.Add(mleaderStyle.ArrowSymbolId);
+                        // the default arrowhead has no block to clone: the new style keeps it
+                        if (!mleaderStyle.ArrowSymbolId.IsNull)
+                        {
+                            var ids = new ObjectIdCollection();
+                            ids.Add(mleaderStyle.ArrowSymbolId);
 
-                        var oMap = new IdMapping();
-                        xrefDb.WblockCloneObjects(ids, mainDb.BlockTableId,
-                            oMap, DuplicateRecordCloning.Replace, false);
-                        ObjectId objId = oMap[ids[0]].Value;
-                        newLocalMLeaderStyle.ArrowSymbolId = objId;
+                            var oMap = new IdMapping();
+                            xrefDb.WblockCloneObjects(ids, mainDb.BlockTableId,
+                                oMap, DuplicateRecordCloning.Replace, false);
+                            ObjectId objId = oMap[ids[0]].Value;
+                            newLocalMLeaderStyle.ArrowSymbolId = objId;
+                        }
                     }
                     xrefTr.Commit();
                 }
