@@ -61,7 +61,7 @@ namespace RENMEVIO.Model
             {
                 var l = entity as MLeader;
 
-                
+                if (!l.IsWriteEnabled) l.UpgradeOpen();
                 var pos = new Point3d(value.X, value.Y, value.H);
 
                 l.SetFirstVertex(0, pos);
