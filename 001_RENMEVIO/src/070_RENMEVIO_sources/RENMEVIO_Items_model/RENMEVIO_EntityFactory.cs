@@ -14,8 +14,12 @@ namespace RENMEVIO.Model
         /// creates RENMEVIO_Item based on type of entity in id
         /// </summary>
         /// <param name="id">id of entity</param>
+        /// <remarks>opened in the active transaction; without one, in a transaction of its own that is closed at once, so only its type may be used</remarks>
         public static RENMEVIO_Entity Create(ObjectId id)
         {
+            var top = ZwSoft.ZwCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.TransactionManager.TopTransaction;
+            if (top != null) return Create(id, top, OpenMode.ForRead);
+
             var t = new Transactionable((IZWLogger)null);
             t.StartTransaction();
 

@@ -72,11 +72,10 @@ namespace RENMEVIO.Commands
 
             this.JoinItemsAsBlock();
 
-            this.TransformUpdater.Items = this.DescriptionsToFormatSelector.Items;
-
 
             using (var tr = db.TransactionManager.StartTransaction())
             {
+                this.TransformUpdater.Items = this.DescriptionsToFormatSelector.Items;
                 var blref = tr.GetObject(this._block, OpenMode.ForWrite) as BlockReference;
                 var current = this.BasePoint.Selected.TransformBy(ed.CurrentUserCoordinateSystem);
                 MLeaderMoveJig jig = new MLeaderMoveJig(blref, current);
