@@ -66,7 +66,7 @@ namespace RENMEVIO.Commands
 
         protected override void Evaluate()
         {
-            this.DescriptionsToFormatSelector.Select();
+            if (!this.DescriptionsToFormatSelector.Select()) return;
 
             if (this.BasePoint.Evaluate() != ErrorStatus.OK) return;
 
