@@ -51,7 +51,7 @@ namespace RENMEVIO.Services
             {
                 ZWPrinter.Print(ex);
             }
-            return true;
+            return false;
         }
     }
 }

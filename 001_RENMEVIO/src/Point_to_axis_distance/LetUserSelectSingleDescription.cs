@@ -40,7 +40,7 @@ namespace RENMEVIO.Services
             {
                 ZWPrinter.Print(ex);
             }
-            return true;
+            return false;
         }
     }
 }
