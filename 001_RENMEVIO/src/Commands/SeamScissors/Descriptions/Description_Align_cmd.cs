@@ -87,7 +87,7 @@ namespace RENMEVIO.Commands
         private double CalH(MText formatText)
         {
             double a = formatText.Rotation;
-            var text = formatText.Clone() as MText;
+            using var text = formatText.Clone() as MText;
             text.TransformBy(
                 Matrix3d.Rotation(
                     -a,

@@ -47,7 +47,7 @@ namespace RENMEVIO.Commands
         {
             ObjectId last = ZwSoft.ZwCAD.Internal.Utils.EntLast();
 
-            ResultBuffer rb = new ResultBuffer();
+            using ResultBuffer rb = new ResultBuffer();
             rb.Add(new TypedValue((int)LispDataType.Text, "._MLEADER"));
             rb.Add(new TypedValue((int)LispDataType.Point3d, e.ToZWPoint3d()));
 

@@ -60,7 +60,7 @@ namespace RENMEVIO.Commands
                 //source description
                 MLeader source = tr.GetObject(this.Format, OpenMode.ForWrite) as MLeader;
                 MText text = source.MText;
-                var clone = text.GetTransformedCopy(Matrix3d.Identity) as MText;
+                using var clone = text.GetTransformedCopy(Matrix3d.Identity) as MText;
                 clone.Rotation = 0;
                 JigMover jig = new JigRotator(clone);
                 if (!jig.Evaluate())
