@@ -35,7 +35,7 @@ namespace RENMEVIO.Model
                 List<IDTM_Item> out_items = new List<IDTM_Item>();
                 for ( int i=0; i < Entities.Count; i++ )
                 {
-                    var item = RENMEVIO_EntityFactory.Create( Entities[i], Tr, OpenMode.ForRead) as RENMEVIO_Description;
+                    var item = RENMEVIO_EntityFactory.Create( Entities[i], Tr, openMode) as RENMEVIO_Description;
                     if (item != null)
                     {
                         out_items.Add(item);
