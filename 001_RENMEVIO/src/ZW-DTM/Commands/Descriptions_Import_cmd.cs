@@ -116,6 +116,7 @@ namespace RENMEVIO.Commands
 					ZWPrinter.Print("Inner Stack: " + ex.InnerException.StackTrace);
 				}
 
+				_tr.Tr?.Dispose();
 				throw;
 			}
 		}
