@@ -174,7 +174,7 @@ namespace RENMEVIO.Services
         {
             if (string.IsNullOrEmpty(Path) || !System.IO.File.Exists(Path))
             {
-                return ErrorStatus.FileAlreadyExists;
+                return ErrorStatus.FileNotFound;
             }
             ErrorStatus status = ErrorStatus.OK;
             var db = HostApplicationServices.WorkingDatabase;
