@@ -235,7 +235,9 @@ namespace RENMEVIO.Services
                     }
                     else
                     {
-                        status = ErrorStatus.EntityInBlock;
+                        // no such style in the template: the copy made for it goes
+                        Style.Erase();
+                        status = ErrorStatus.KeyNotFound;
                     }
                     tr.Commit();
                 }
