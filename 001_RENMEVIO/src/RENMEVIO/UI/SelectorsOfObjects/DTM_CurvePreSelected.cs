@@ -23,7 +23,7 @@ namespace RENMEVIO.UI
                 if (ent != null) return item[0];
                 else return ObjectId.Null;
             }
-            set { Selected = value; }
+            set { } // not kept: the pre-selection is read from the drawing
         }
     }
 }
