@@ -31,7 +31,7 @@ namespace RENMEVIO.UI
             ObjectId selected;
 
             IDTM_Curve_provider p = new DTM_CurvePreSelected();
-            if (p.Selected.IsValid)
+            if (p.Selected.IsValid && IsValidSelected(p.Selected))
             {
                 selected = p.Selected;
             }
