@@ -141,9 +141,9 @@ namespace RENMEVIO.Tests
         [Fact]
         public void PickingLoopMistakes()
         {
-            // One point only: no curve. Unknown numbers skipped, ESC ends the loop and keeps the curve. ESC at the kind: current layer.
+            // One point only, picked or by number: no curve. Unknown numbers skipped, ESC ends the loop and keeps the curve. ESC at the kind: current layer.
             // ESC at EditCurve's curve prompt: ZWCAD's error message, nothing changed.
-            var output = PluginHost.Start(Points, "DTM:Axis", "0,0", "", "DTM:Axis", "NU", "1, 99, 3", "ESC", "DTM:Edge", "NU", "5-6", "", "ESC", "DTM:EditCurve", "ESC");
+            var output = PluginHost.Start(Points, "DTM:Axis", "0,0", "", "DTM:Axis", "NU", "1", "", "DTM:Axis", "NU", "1, 99, 3", "ESC", "DTM:Edge", "NU", "5-6", "", "ESC", "DTM:EditCurve", "ESC");
 
             Assert.Contains("Wybierz oś: ESC\neNullObjectId", output.Replace("\r", ""));
 

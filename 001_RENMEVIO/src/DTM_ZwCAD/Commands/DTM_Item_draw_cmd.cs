@@ -12,8 +12,6 @@ namespace RENMEVIO.Commands
             layerProvider = layers;
 
             ItemCreated += Mark;
-
-            PointCodeSelected += EncodePointNumber;
         }
 
         protected void Mark(object sender, ZWLibrary.EntityEventArgs e)
