@@ -121,7 +121,8 @@ namespace RENMEVIO.Tests
         [Fact]
         public void RemovePointErasesTheVertexAtThePoint()
         {
-            PluginHost.Start(Points, "DTM:Axis", "NU", "1-4", "", "DTM:RemovePoint", "15,0", "NU", "2", "20.5,0.5", "");
+            // point 2 moved (its vertex follows): its number finds it where it is now
+            PluginHost.Start(Points, "DTM:Axis", "NU", "1-4", "", "MOVE", "10,0", "", "10,0", "12,3", "DTM:RemovePoint", "25,0", "NU", "2", "20.5,0.5", "");
 
             Assert.Equal(new[] { "DTM_Axis_Korona | 0,0,100 30,0,103 | ItemTag=RENMEVIO_Axis" }, Drawn());
         }

@@ -13,6 +13,9 @@ namespace RENMEVIO.Commands
 		public static void Run()
 		{
 			CurveRemovePoint_cmd c = new CurveRemovePoint_cmd();
+
+			if (!c.Initialize()) return;
+
 			c.Evaluate();
 		}
 
