@@ -29,9 +29,12 @@ namespace RENMEVIO.Commands
 		private void RemovePoint(Point e)
 		{
 			_tr.StartTransaction();
-			RENMEVIO_Curve c = RENMEVIO_EntityFactory.Create(_CurveSelector.Selected, _tr.Tr, OpenMode.ForWrite) as RENMEVIO_Curve;
-			if (c != null) c.RemoveVertex(e);
-			_tr.CommitTransaction();
+			using (_tr.Tr)
+			{
+				RENMEVIO_Curve c = RENMEVIO_EntityFactory.Create(_CurveSelector.Selected, _tr.Tr, OpenMode.ForWrite) as RENMEVIO_Curve;
+				if (c != null) c.RemoveVertex(e);
+				_tr.CommitTransaction();
+			}
 		}
 	}
 }
