@@ -18,6 +18,7 @@ namespace RENMEVIO.UI
         /// </summary>
         public static void Initialize()
         {
+            Core.Application.DocumentManager.MdiActiveDocument.Editor.PointMonitor -= handler;
             Core.Application.DocumentManager.MdiActiveDocument .Editor.PointMonitor += handler;
             OnPointOverReactor.Runs = true;
         }
@@ -37,7 +38,8 @@ namespace RENMEVIO.UI
 
         private static void OnDocumentNewOrOpen(object sender, DocumentCollectionEventArgs e)
         {
-            Initialize();
+            e.Document.Editor.PointMonitor += handler;
+            OnPointOverReactor.Runs = true;
         }
     }
 }
