@@ -42,6 +42,8 @@ namespace RENMEVIO.Model
 
             get
             {
+                result.Clear();
+
                 // foreach point number query it in the repo.
                 foreach( var px in PointsNumbers)
                 {
