@@ -11,7 +11,8 @@ namespace DTM.Services
 
             var result = new Axis();
             encoder.Codes.ForEach(code => {
-                result.Points.Add(repo.Get(code).Value);
+                var point = repo.Get(code);
+                if (point.HasValue) result.Points.Add(point.Value);
             });
 
             return result;
