@@ -39,7 +39,7 @@ namespace RENMEVIO.UI.Reactors
                 return;
 
             base.Db_ObjectOpenedForModify(sender, e);  //save old value
-            if (e.DBObject is BlockReference br)
+            if (e.DBObject is BlockReference br && !oldValues.ContainsKey(br.ObjectId))
                 oldValues[br.ObjectId] = DoubleToString.ToString(br.Position.Z);
         }
 
