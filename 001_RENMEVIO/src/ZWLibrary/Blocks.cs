@@ -4,14 +4,15 @@ using ZwSoft.ZwCAD.DatabaseServices;
 namespace ZWLibrary
 {
     // The block table of the working drawing. Reads go through the transaction in progress (the top one),
-    // or through a short transaction of their own when none is open (InTopTransaction).
+    // or through a short transaction of their own when none is open (InTopTransaction); ByName(name) needs one
+    // in progress, as the definition it returns must stay open.
     public static class Blocks
     {
         public static bool Has(string blockName) =>
             !string.IsNullOrEmpty(blockName) && InTopTransaction(tr => Table(tr).Has(blockName));
 
         // the block definition named so, open for read in the transaction in progress; null if there is none
-        public static BlockTableRecord ByName(string name) => InTopTransaction(tr => ByName(name, tr));
+        public static BlockTableRecord ByName(string name) => ByName(name, db.TransactionManager.TopTransaction);
 
         public static BlockTableRecord ByName(string name, Transaction tr)
         {
