@@ -44,7 +44,6 @@ namespace RENMEVIO.UI
 
                         if (!(ent is RENMEVIO_Point))
                         {
-                            tr.Dispose();
                             return;
                         }
 
