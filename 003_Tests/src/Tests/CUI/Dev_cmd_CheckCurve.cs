@@ -19,6 +19,7 @@ namespace RENMEVIO_Tests.Commands
         protected override void Evaluate()
         {
             var obj = SSGet.Select("Wybierz linie");
+            if (obj == null) return;
             _tr.StartTransaction();
             var value = RENMEVIO_EntityFactory.Create(obj[0], _tr.Tr, OpenMode.ForWrite) as RENMEVIO_Curve;
             if (value!= null)
