@@ -116,9 +116,12 @@ namespace RENMEVIO.Commands
 			if (Axis == null) return;
 
 			startTransaction();
-			RENMEVIO_Axis zw_Axis = new RENMEVIO_Axis(Axis.ObjectId, _tr, OpenMode.ForWrite);
-			zw_Axis.BaseKilometrage = e;
-			commitTransaction();
+			using (_tr)
+			{
+				RENMEVIO_Axis zw_Axis = new RENMEVIO_Axis(Axis.ObjectId, _tr, OpenMode.ForWrite);
+				zw_Axis.BaseKilometrage = e;
+				commitTransaction();
+			}
 		}
 
 
@@ -152,8 +155,11 @@ namespace RENMEVIO.Commands
 			if (res.Status == PromptStatus.OK)
 			{
 				startTransaction();
-				Axis = _tr.GetObject(res.ObjectId, OpenMode.ForWrite) as Polyline3d;
-				commitTransaction();
+				using (_tr)
+				{
+					Axis = _tr.GetObject(res.ObjectId, OpenMode.ForWrite) as Polyline3d;
+					commitTransaction();
+				}
 			}
 		}
 
