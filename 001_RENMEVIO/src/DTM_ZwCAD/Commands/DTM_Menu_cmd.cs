@@ -16,10 +16,15 @@ namespace RENMEVIO.Commands
             int last = filedia.GetAsInt();
             filedia.Set(0);
 
-            string menuPath = RENMEVIO_Application.AppPath + @"Menu\RENMEVIO_Menu.cuix";
-            ZwSoft.ZwCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.Command(new object[] { "_.menuload", menuPath });
-
-            filedia.Set(last);
+            try
+            {
+                string menuPath = RENMEVIO_Application.AppPath + @"Menu\RENMEVIO_Menu.cuix";
+                ZwSoft.ZwCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.Command(new object[] { "_.menuload", menuPath });
+            }
+            finally
+            {
+                filedia.Set(last);
+            }
         }
     }
 }
