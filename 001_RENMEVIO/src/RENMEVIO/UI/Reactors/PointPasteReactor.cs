@@ -126,6 +126,9 @@ namespace RENMEVIO.UI.Reactors
 
         private void Doc_CommandCancelled(object sender, CommandEventArgs e)
         {
+            if (!PasteCommands.Contains(e.GlobalCommandName))
+                return;
+
             isPasting = false;
             PastingDone?.Invoke();
             pastedBlockIds.Clear();
