@@ -121,7 +121,8 @@ namespace RENMEVIO.Tests
         [Fact]
         public void RemovePointErasesTheVertexAtThePoint()
         {
-            PluginHost.Start(Points, "DTM:Axis", "NU", "1-4", "", "DTM:RemovePoint", "15,0", "NU", "2", "20.5,0.5", "");
+            // point 2 moved (its vertex follows): its number finds it where it is now
+            PluginHost.Start(Points, "DTM:Axis", "NU", "1-4", "", "MOVE", "10,0", "", "10,0", "12,3", "DTM:RemovePoint", "25,0", "NU", "2", "20.5,0.5", "");
 
             Assert.Equal(new[] { "DTM_Axis_Korona | 0,0,100 30,0,103 | ItemTag=RENMEVIO_Axis" }, Drawn());
         }
@@ -141,9 +142,9 @@ namespace RENMEVIO.Tests
         [Fact]
         public void PickingLoopMistakes()
         {
-            // One point only: no curve. Unknown numbers skipped, ESC ends the loop and keeps the curve. ESC at the kind: current layer.
+            // One point only, picked or by number: no curve. Unknown numbers skipped, ESC ends the loop and keeps the curve. ESC at the kind: current layer.
             // ESC at EditCurve's curve prompt: ZWCAD's error message, nothing changed.
-            var output = PluginHost.Start(Points, "DTM:Axis", "0,0", "", "DTM:Axis", "NU", "1, 99, 3", "ESC", "DTM:Edge", "NU", "5-6", "", "ESC", "DTM:EditCurve", "ESC");
+            var output = PluginHost.Start(Points, "DTM:Axis", "0,0", "", "DTM:Axis", "NU", "1", "", "DTM:Axis", "NU", "1, 99, 3", "ESC", "DTM:Edge", "NU", "5-6", "", "ESC", "DTM:EditCurve", "ESC");
 
             Assert.Contains("Wybierz oś: ESC\neNullObjectId", output.Replace("\r", ""));
 
