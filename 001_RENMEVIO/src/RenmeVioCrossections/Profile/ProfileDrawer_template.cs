@@ -142,12 +142,16 @@ namespace RENMEVIO.Profile
                 var profileItem = item as DTM.Model.ProfileItem;
                 if (profileItem.Item != null)
                 {
-                    var listOfCurvesReferences = profileItem.Item as List<object>;
+                    var listOfCurvesReferences = profileItem.Item as List<object> ?? new List<object> { profileItem.Item };
                     foreach (object reference in listOfCurvesReferences)
                     {
                         if (reference is string)
                         {
                             describeElevations(profileItem, new ZWObjectId((string)reference).Id);
+                        }
+                        else if (reference is ObjectId)
+                        {
+                            describeElevations(profileItem, (ObjectId)reference);
                         }
                     }
                 }
