@@ -32,9 +32,10 @@ namespace RENMEVIO.Services
                     {
                         case RENMEVIO_Point p: pExt = p.Position;break;
                         case DTM.Model.IDescription p: pExt = p.Position; break;
+                        case DTM.Model.Point p: pExt = p; break;
                     }
 
-                    if (Math.Abs(pExt.X) < 0.00001) { return null; }
+                    if (Math.Abs(pExt.X) < 0.00001) { continue; }
 
                     double dist = double.MaxValue;
                     var calculatorAxis = axisProvider.Items[0] as DTM.Model.IAxis;
