@@ -26,7 +26,7 @@ namespace RENMEVIO.Commands
         [CommandMethod("DTM:DrawOrthoCrossection", CommandFlags.UsePickSet)]
         public static void Run()
         {
-            DrawCrossectionOrthoWithConfig_cmd cmd = new DrawCrossectionOrthoWithConfig_cmd();
+            DrawCrossectionOrthoWithConfig_cmd cmd = new DrawCrossectionOrthoWithConfig_cmd() { SelMode = Mode.Ortho };
 
             try
             {

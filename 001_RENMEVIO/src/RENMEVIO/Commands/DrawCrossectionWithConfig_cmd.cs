@@ -33,7 +33,7 @@ namespace RENMEVIO.Commands
     public class DrawCrossectionWithConfig_cmd : DTM_cmd_base
     {
         public enum Mode { Normal, Ortho }
-        Mode SelMode { get; set; }
+        protected Mode SelMode { get; set; }
         string normalKWord => texts.get("IDS_Crossection_Mode_Real_kword");
         string orthoKWord => texts.get("IDS_Crossection_Mode_Orto_kword");
 
