@@ -33,7 +33,7 @@ namespace RENMEVIO.Crossections
         {
             if (this.FrameDef == null)
             {
-                log.Print($"! {this.frameTemplatePath} {ErrorStatus.FileAccessError}");
+                log.Print($"! {this.frameTemplatePath} {this.es}");
                 return;
             }
             Frame = new BlockReference(Point3d.Origin, this.FrameDef.ObjectId);
@@ -56,6 +56,7 @@ namespace RENMEVIO.Crossections
                 
                 if (res != ErrorStatus.OK)
                 {
+                    this.es = res;
                     return null;
                 }
                 return Blocks.ByName(this.BlockDefName);
