@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Globalization;
+using System.Linq;
 using DTM.Model;
 
 namespace DTM.UI.Atrybuty_Wrapper
@@ -278,6 +279,12 @@ namespace DTM.UI.Atrybuty_Wrapper
                 else if (p.Item == null)
                 {
                     p.Item = new List<object> { Item };
+                }
+                else
+                {
+                    var values = p.Item is System.Collections.IEnumerable e && !(p.Item is string) ? e.Cast<object>().ToList() : new List<object> { p.Item };
+                    values.Add(Item);
+                    p.Item = values;
                 }
             }
 
@@ -660,8 +667,8 @@ namespace DTM.UI.Atrybuty_Wrapper
             {
                 if (value is ProfileScalesValue psv)
                 {
-                    string yScale = ScaleConverterHelper.ToString(psv.SkalaPionowaY).Split(':')[1];
-                    string xScale = ScaleConverterHelper.ToString(psv.SkalaPoziomaX).Split(':')[1];
+                    string yScale = ScaleConverterHelper.ToString(psv.SkalaPionowaY).Split(':').Last();
+                    string xScale = ScaleConverterHelper.ToString(psv.SkalaPoziomaX).Split(':').Last();
                     return "1:" + yScale + "/" + xScale;
                 }
             }
