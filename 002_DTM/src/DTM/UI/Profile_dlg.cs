@@ -191,6 +191,7 @@ namespace DTM.UI
             if (dlg.ShowDialog() != DialogResult.OK) return;
 			var reader = new Config_Reader(dlg.FileName,"=");
 
+			if (reader.Configs.Get("Data").Count == 0) return;
 			var cfg = reader.Configs.Get("Data")[0];
 			var attrs = new WybraneAtrybuty();
 
