@@ -34,8 +34,8 @@ namespace DTM.Services {
             return res;
         }
 
-        string xScaleDenominator => ((int)(1.0 / ScaleX)).ToString();
-        string yScaleDenominator => ((int)(1.0 / ScaleY)).ToString();
+        string xScaleDenominator => ScaleX == 0 ? "N/A" : ((int)(1.0 / ScaleX)).ToString();
+        string yScaleDenominator => ScaleY == 0 ? "N/A" : ((int)(1.0 / ScaleY)).ToString();
         double minRiverKM => 0.0;
         double maxRiverKM => 0.0;
 
