@@ -76,6 +76,9 @@ namespace RENMEVIO.Tests
                 // at the file's coordinates ("number X Y Z")
                 var file = File.ReadAllLines(Path.Combine(Path.GetDirectoryName(Sample()), "..", "..", "DTM_Tests", "SampleData", "12_MAL.txt")).Select(l => l.Split(' '));
                 Assert.Equal(file.Select(f => f[1] + " " + f[2]).OrderBy(p => p), points.Select(b => b.Position.X.ToString("0.00", CultureInfo.InvariantCulture) + " " + b.Position.Y.ToString("0.00", CultureInfo.InvariantCulture)).OrderBy(p => p));
+                // with the number and the height in the attributes the test names (Numer, H)
+                string Attribute(BlockReference b, string tag) => b.AttributeCollection.Cast<ObjectId>().Select(id => (AttributeReference)tr.GetObject(id, OpenMode.ForRead)).Single(t => t.Tag == tag).TextString;
+                Assert.Equal(file.Select(f => f[0] + " " + double.Parse(f[3], CultureInfo.InvariantCulture)).OrderBy(p => p), points.Select(b => Attribute(b, "NUMER") + " " + Attribute(b, "H")).OrderBy(p => p));
             }
         }
     }

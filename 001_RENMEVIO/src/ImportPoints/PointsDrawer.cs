@@ -28,6 +28,7 @@ namespace RENMEVIO.ImportPoints
             this.PointInserted += MarkAsDTMPoint;
             this.PointInserted += AddToRepo;
             this.PointInserted += Scale;
+            this.PointInserted += FillAttributes;
             colorSelector = new RandomColorLightGenerator();
         }
 
@@ -68,7 +69,7 @@ namespace RENMEVIO.ImportPoints
             IBlockInserter inserter = new BlockInserter(block, Parent, tr);
 
             var error = inserter.Insert();
-            if (error != ErrorStatus.OK) log.Error(error);
+            if (error != ErrorStatus.OK) { log.Error(error); return; }
 
             PointInserted?.Invoke(null, new PointEventArgs(Point, block, ref tr));
         }
