@@ -21,7 +21,8 @@ namespace RENMEVIO.Tests
         [Fact]
         public void PointsTextFileGivesOnePointPerLineWithMissingHeightAsZero()
         {
-            var reader = new ImportPoint_Txt(new List<string> { "12 5000.50 6000.25 150.3", "13 5010 6001" },
+            // a header line, a blank line, a malformed row and a decimal comma are no points
+            var reader = new ImportPoint_Txt(new List<string> { "Nr X Y Z", "12 5000.50 6000.25 150.3", "", "14 5020 x 150", "15 5030,5 6003 150", "13 5010 6001" },
                 new ImportPoints_reader_cfg { ColumnSeparator = " ", ColumnsOrder = "NXYZ" });
 
             reader.Import();

@@ -86,15 +86,15 @@ namespace DTM.Services
         private int DIndex => ColumnsOrder.IndexOf("D");
         private int LIndex => ColumnsOrder.IndexOf("L");
 
-        private double x => Val(XIndex);
-        private double y => Val(YIndex);
+        private double x => double.Parse(Def[XIndex], NumberStyles.Float, format);
+        private double y => double.Parse(Def[YIndex], NumberStyles.Float, format);
         private double z => Val(ZIndex);
 
         private double Val(int position)
         {
             if (position >= Def.Count || position < 0) return 0;
 
-            return double.TryParse(Def[position], NumberStyles.Number, format, out double v) ? v : 0;
+            return double.TryParse(Def[position], NumberStyles.Float, format, out double v) ? v : 0;
         }
     }
 }
