@@ -36,8 +36,8 @@ namespace DTM.Services
                 var sry = ValueOf(row, "Y");
 
                 if (srx == null || sry == null) return null;
-                if (double.TryParse(srx.ToString(), NumberStyles.Number, format, out var x) == false ||
-                    double.TryParse(sry.ToString(), NumberStyles.Number, format, out var y) == false)
+                if (double.TryParse(srx.ToString(), NumberStyles.Float, format, out var x) == false ||
+                    double.TryParse(sry.ToString(), NumberStyles.Float, format, out var y) == false)
                     return null;
 
                 var p = new Point(x,y, z(row), "");
@@ -61,7 +61,7 @@ namespace DTM.Services
         double z(System.Windows.Forms.DataGridViewRow row) {
             var zS = ValueOf(row, "Z");
             if (zS == null) { return 0; }
-            if (double.TryParse(zS.ToString(), NumberStyles.Number, format, out var d) == false){
+            if (double.TryParse(zS.ToString(), NumberStyles.Float, format, out var d) == false){
                 return 0;
             }
             return d;
