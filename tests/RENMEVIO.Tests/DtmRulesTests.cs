@@ -87,6 +87,8 @@ namespace RENMEVIO.Tests
                 // RENMEVIO_Axis.BaseKilometrage writes value.ToString() in the current culture
                 Assert.Equal(1234.5, new Config("Axis").Set("BaseKm", 1234.5.ToString()).AsDouble("BaseKm", 0), 9);
                 Assert.Equal(1234.5, new Config("Axis").Set("BaseKm", "1234.5").AsDouble("BaseKm", 0), 9);
+                // a typed number that is not a number is NaN, not 0
+                Assert.True(double.IsNaN("abc".FromString()));
             }
             finally
             {

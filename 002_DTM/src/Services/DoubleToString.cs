@@ -19,7 +19,7 @@ namespace DTM.Services
 			txt=txt.Replace(',', '.');
 			double res = double.NaN;
 			var done = double.TryParse(txt,NumberStyles.Number, format, out res);
-			return res;
+			return done ? res : double.NaN;
 		}
 	}
 
