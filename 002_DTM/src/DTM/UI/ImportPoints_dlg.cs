@@ -43,6 +43,7 @@ namespace DTM.UI
 	    protected List<ComboBox> attributesComboBoxes = new List<ComboBox>();
         private int _layerColumn = -1;
         private List<int> _rows = new List<int>();
+        private string _loadedPath;
 
         public System.EventHandler<InvalidInputInControlEventArgs> InvalidInput;
         public System.EventHandler<PointsEventArgs> Draw;
@@ -155,6 +156,7 @@ namespace DTM.UI
                 return;
             }
             Data = UserFile.ReadByLines(DataFilePath);
+            _loadedPath = DataFilePath;
             DataLoaded?.Invoke();
         }
 
@@ -359,6 +361,10 @@ namespace DTM.UI
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
                 this.dataFilePath_edit.Text = openFileDialog.FileName;
+            }
+            else if (DataFilePath == _loadedPath)
+            {
+                return;
             }
 			DataFileSelected?.Invoke(null, new FileSelectedEventArgs(openFileDialog.FileName));
         }
