@@ -108,6 +108,10 @@ namespace DTM.UI
             {
                 LayerSelected?.Invoke(null, headerComboBoxes.IndexOf(combo));
             }
+            else if (headerComboBoxes.IndexOf(combo) == _layerColumn)
+            {
+                LayerSelected?.Invoke(null, -1);
+            }
         }
 
         private void PositionHeaderComboBoxes()
@@ -437,8 +441,9 @@ namespace DTM.UI
 				return;
             data.Rows.Clear();
             data.Columns.Clear();
-            headerComboBoxes.ForEach(c => this.Controls.Remove(c));
+            headerComboBoxes.ForEach(c => { this.Controls.Remove(c); c.Dispose(); });
             headerComboBoxes.Clear();
+            _layerColumn = -1;
 
             createColumns();
             loadColumnsMem();
