@@ -45,7 +45,7 @@ namespace DTM.UI
                 System.Reflection.Assembly assembly = System.Reflection.Assembly.UnsafeLoadFrom(LP_Path);
                 resourceManager = new ResourceManager("LP.Properties.Resources", assembly);
             }
-            catch (Exception) { }
+            catch (Exception) { LanguagePackNotFound?.Invoke(null, LP_Path); }
         }
     }
 }

@@ -353,7 +353,7 @@ namespace DTM.UI
 
         private void _file_btn_Click(object sender, EventArgs e)
         {
-            OpenFileDialog openFileDialog = new OpenFileDialog();
+            using OpenFileDialog openFileDialog = new OpenFileDialog();
             if (!string.IsNullOrEmpty(mem.path))
             {
                 openFileDialog.InitialDirectory = System.IO.Path.GetDirectoryName(mem.path);
@@ -559,6 +559,11 @@ namespace DTM.UI
 
         private void createAttibutesCombos()
         {
+            for (int i = attributesComboBoxes.Count - 1; i >= NumberOfDataColumns; i--)
+            {
+                attributesComboBoxes[i].Dispose();
+                attributesComboBoxes.RemoveAt(i);
+            }
             for (int i = NumberOfDataColumns,
                     j = attributesComboBoxes.Count; j < i; j++)
             {
@@ -643,6 +648,7 @@ namespace DTM.UI
             if (disposing && components != null)
             {
                 components.Dispose();
+                DataGridView_Extender.InitLayers -= AddDefaultLayers;
             }
             base.Dispose(disposing);
         }

@@ -40,7 +40,7 @@ namespace DTM.Model
         }
 
         public string Text { get  { return DTM.Services.DoubleToString.ToString(Value); } 
-             set { double.TryParse(value, out Value); } }
+             set { if (double.TryParse(value, out var v)) Value = v; } }
     }
 
     public class TextsAttribute : IAttributeValue, TextProvider

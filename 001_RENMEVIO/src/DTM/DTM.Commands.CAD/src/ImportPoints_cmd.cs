@@ -39,6 +39,7 @@ namespace RENMEVIO.Commands
                 dlg.ShowDialog();
                 dlg.Mem();
                 ImportPoints_dlg_mem.Save(mem, RENMEVIO_Application.UserAppData + "Import_dlg.mem");
+                dlg.Dispose();
             }
             catch (System.Exception ex) { ZWPrinter.Print(ex.Message); }
         }
