@@ -43,6 +43,7 @@ namespace DTM.UI
 	    protected List<ComboBox> attributesComboBoxes = new List<ComboBox>();
         private int _layerColumn = -1;
         private List<int> _rows = new List<int>();
+        private string _loadedPath;
 
         public System.EventHandler<InvalidInputInControlEventArgs> InvalidInput;
         public System.EventHandler<PointsEventArgs> Draw;
@@ -107,6 +108,10 @@ namespace DTM.UI
             {
                 LayerSelected?.Invoke(null, headerComboBoxes.IndexOf(combo));
             }
+            else if (headerComboBoxes.IndexOf(combo) == _layerColumn)
+            {
+                LayerSelected?.Invoke(null, -1);
+            }
         }
 
         private void PositionHeaderComboBoxes()
@@ -155,6 +160,7 @@ namespace DTM.UI
                 return;
             }
             Data = UserFile.ReadByLines(DataFilePath);
+            _loadedPath = DataFilePath;
             DataLoaded?.Invoke();
         }
 
@@ -347,7 +353,7 @@ namespace DTM.UI
 
         private void _file_btn_Click(object sender, EventArgs e)
         {
-            OpenFileDialog openFileDialog = new OpenFileDialog();
+            using OpenFileDialog openFileDialog = new OpenFileDialog();
             if (!string.IsNullOrEmpty(mem.path))
             {
                 openFileDialog.InitialDirectory = System.IO.Path.GetDirectoryName(mem.path);
@@ -359,6 +365,10 @@ namespace DTM.UI
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
                 this.dataFilePath_edit.Text = openFileDialog.FileName;
+            }
+            else if (DataFilePath == _loadedPath)
+            {
+                return;
             }
 			DataFileSelected?.Invoke(null, new FileSelectedEventArgs(openFileDialog.FileName));
         }
@@ -431,8 +441,9 @@ namespace DTM.UI
 				return;
             data.Rows.Clear();
             data.Columns.Clear();
-            headerComboBoxes.ForEach(c => this.Controls.Remove(c));
+            headerComboBoxes.ForEach(c => { this.Controls.Remove(c); c.Dispose(); });
             headerComboBoxes.Clear();
+            _layerColumn = -1;
 
             createColumns();
             loadColumnsMem();
@@ -548,6 +559,11 @@ namespace DTM.UI
 
         private void createAttibutesCombos()
         {
+            for (int i = attributesComboBoxes.Count - 1; i >= NumberOfDataColumns; i--)
+            {
+                attributesComboBoxes[i].Dispose();
+                attributesComboBoxes.RemoveAt(i);
+            }
             for (int i = NumberOfDataColumns,
                     j = attributesComboBoxes.Count; j < i; j++)
             {
@@ -632,6 +648,7 @@ namespace DTM.UI
             if (disposing && components != null)
             {
                 components.Dispose();
+                DataGridView_Extender.InitLayers -= AddDefaultLayers;
             }
             base.Dispose(disposing);
         }
