@@ -94,28 +94,33 @@ namespace RENMEVIO.Commands
         {
             _tr.StartTransaction();
 
-            var selected = new ObjectIdCollection();
-            var ax = RENMEVIO.Model.RENMEVIO_EntityFactory.Create(polyline, _tr.Tr)
-                as RENMEVIO.Model.RENMEVIO_Axis;
-            if (ax == null) return;
+            try
+            {
+                var selected = new ObjectIdCollection();
+                var ax = RENMEVIO.Model.RENMEVIO_EntityFactory.Create(polyline, _tr.Tr)
+                    as RENMEVIO.Model.RENMEVIO_Axis;
+                if (ax == null) return;
 
-            (new RENMEVIO.Model.AllDescriptions(_tr.Tr))
-                .Descriptions.ForEach((DTM.Model.IDescription desc) =>
-                {
-                    var pnt = ax.GetClosestPoint(desc.Position);
-                    if (!pnt.HasValue) return;
-                    if (pnt.Value.Distance2D(desc.Position) < 0.01)
+                (new RENMEVIO.Model.AllDescriptions(_tr.Tr))
+                    .Descriptions.ForEach((DTM.Model.IDescription desc) =>
                     {
-                        selected.Add((desc as RENMEVIO_Description).entity.ObjectId);
-                    }
-                });
+                        var pnt = ax.GetClosestPoint(desc.Position);
+                        if (!pnt.HasValue) return;
+                        if (pnt.Value.Distance2D(desc.Position) < 0.01)
+                        {
+                            selected.Add((desc as RENMEVIO_Description).entity.ObjectId);
+                        }
+                    });
 
-            this.ItemsProvider = new SelectedDescriptions(
-                selected, 
-                OpenMode.ForRead
-                );
-
-            _tr.CommitTransaction();
+                this.ItemsProvider = new SelectedDescriptions(
+                    selected, 
+                    OpenMode.ForRead
+                    );
+            }
+            finally
+            {
+                _tr.CommitTransaction();
+            }
         }
 
         internal override IDTM_ItemsProvider CreateSelector(ObjectIdCollection objs)
