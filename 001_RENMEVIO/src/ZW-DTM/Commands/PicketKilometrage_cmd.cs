@@ -85,7 +85,8 @@ namespace RENMEVIO.Commands
 
 		void SaveData(string path)
 		{
-			System.IO.File.WriteAllLines(path, Data);
+			var data = Data;
+			if (data != null) System.IO.File.WriteAllLines(path, data);
 		}
 
 		List<string> Data
@@ -125,6 +126,7 @@ namespace RENMEVIO.Commands
 				{
 					ZWLibrary.ZWPrinter.NewLine();
 					ZWLibrary.ZWPrinter.Print(e.Message);
+					data = null;
 				}
 				finally
 				{
