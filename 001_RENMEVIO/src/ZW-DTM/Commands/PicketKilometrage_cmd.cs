@@ -118,7 +118,7 @@ namespace RENMEVIO.Commands
 					}
 
 					data = labelsByNr
-						.OrderBy(kvp => kvp.Value ?? "", StringComparer.CurrentCulture)
+						.OrderBy(kvp => double.Parse(kvp.Value.Replace("+", ""), System.Globalization.CultureInfo.InvariantCulture))
 						.Select(kvp => kvp.Key + " " + kvp.Value)
 						.ToList();
 				}
