@@ -282,9 +282,7 @@ namespace DTM.UI.Atrybuty_Wrapper
                 }
                 else
                 {
-                    var values = p.Item is System.Collections.IEnumerable e && !(p.Item is string) ? e.Cast<object>().ToList() : new List<object> { p.Item };
-                    values.Add(Item);
-                    p.Item = values;
+                    ProfileItemPropertyDescriptor.GetOrCreateList(p).Add(Item);
                 }
             }
 
@@ -708,13 +706,13 @@ namespace DTM.UI.Atrybuty_Wrapper
             var profileItem = this._item as ProfileItem;
             if (profileItem == null)
             {
-                return new ProfileItemListValue(this.GetOrCreateList(null));
+                return new ProfileItemListValue(GetOrCreateList(null));
             }
 
             return new ProfileItemListValue(GetOrCreateList(profileItem));
         }
 
-        private List<object> GetOrCreateList(ProfileItem profileItem)
+        internal static List<object> GetOrCreateList(ProfileItem profileItem)
         {
             if (profileItem == null)
             {
