@@ -3,7 +3,6 @@ using RENMEVIO;
 
 namespace RENMEVIO_Tests
 {
-    using RENMEVIO = RENMEVIO;
     using ZwSoft.ZwCAD.DatabaseServices;
     using ZwSoft.ZwCAD.Runtime;
     using ZwSoft.ZwCAD.Geometry;
