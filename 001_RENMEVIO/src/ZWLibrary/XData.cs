@@ -6,7 +6,7 @@ namespace ZWLibrary
     // Extended data of one registered application on an object.
     public static class XData
     {
-        private const int RegAppNameCode = 1001; // DxfCode.ExtendedDataRegAppName
+        private const int RegAppNameCode = (int)DxfCode.ExtendedDataRegAppName;
 
         // The object's xdata for the application, (1001, app) first; null when it has none.
         public static ResultBuffer Get(DBObject obj, string app) => obj?.GetXDataForApplication(app);
