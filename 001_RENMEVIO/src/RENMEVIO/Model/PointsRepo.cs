@@ -81,9 +81,9 @@ namespace RENMEVIO.Model
 
             
             var getterFromBlocks = new PointsImporterFromBlocksInModel();
-            ((IPoints_Importer)getterFromBlocks).Import();
+            getterFromBlocks.Import();
 
-            foreach( var p in ((IPoints_Provider)getterFromBlocks).Points)
+            foreach( var p in getterFromBlocks.Points)
             {
                 points[p.Nr] = p;
             }

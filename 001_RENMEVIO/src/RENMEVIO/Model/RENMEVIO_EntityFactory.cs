@@ -20,7 +20,7 @@ namespace RENMEVIO.Model
             var top = ZwSoft.ZwCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.TransactionManager.TopTransaction;
             if (top != null) return Create(id, top, OpenMode.ForRead);
 
-            var t = new Transactionable((IZWLogger)null);
+            var t = new Transactionable(null);
             t.StartTransaction();
 
             var e = Create(id, t.Tr, OpenMode.ForRead);
