@@ -136,17 +136,13 @@ namespace RENMEVIO.Tests
             style.Scale = outStyle.Scale;
             style.SecondSegmentAngleConstraint = outStyle.SecondSegmentAngleConstraint;
             style.TextAlignAlwaysLeft = outStyle.TextAlignAlwaysLeft;
-            var txalign = outStyle.TextAlignmentType;
-            style.TextAlignmentType = txalign;
+            style.TextAlignmentType = outStyle.TextAlignmentType;
             style.TextAngleType = outStyle.TextAngleType;
             style.TextAttachmentDirection = outStyle.TextAttachmentDirection;
-            var txattach = outStyle.TextAttachmentType;
-            style.TextAttachmentType = txattach;
+            style.TextAttachmentType = outStyle.TextAttachmentType;
             style.TextColor = outStyle.TextColor;
-            var txheight = outStyle.TextHeight;
-            style.TextHeight = txheight;
-            var type = outStyle.ContentType;
-            style.ContentType = type;
+            style.TextHeight = outStyle.TextHeight;
+            style.ContentType = outStyle.ContentType;
         }
         private MLeaderStyle FindMLeaderStyle(Database db, string styleName)
         {
