@@ -25,12 +25,12 @@ namespace RENMEVIO.Tests
             var km104 = coords.Points[12];
             var km105 = coords.Points[13];
             var km105_5 = coords.Points[14];
-            var aas = new ByAxis2DKilometrage(axis);
-            double km0 = aas.GetAt(km103);
-            double km2 = aas.GetAt(km103_5);
-            double km1 = aas.GetAt(km104);
-            double km3 = aas.GetAt(km105);
-            double km4 = aas.GetAt(km105_5);
+            var km2d = new ByAxis2DKilometrage(axis);
+            double km0 = km2d.GetAt(km103);
+            double km2 = km2d.GetAt(km103_5);
+            double km1 = km2d.GetAt(km104);
+            double km3 = km2d.GetAt(km105);
+            double km4 = km2d.GetAt(km105_5);
 
 
 

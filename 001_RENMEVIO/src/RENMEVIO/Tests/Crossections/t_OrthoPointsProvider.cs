@@ -15,8 +15,8 @@ namespace RENMEVIO.Tests.Crossections
             var km9_Axis = new ZWLibrary.ZWObjectId("EE3").Id;
 
             var axis = new RENMEVIO_Axis(km9_Axis, tr, OpenMode.ForRead);
-            var aa = new ByOrthoCurve2DKilometrage(axis);
-            var coords = new CoordinatesOfAxis(km9_Axis, tr, aa);
+            var km2d = new ByOrthoCurve2DKilometrage(axis);
+            var coords = new CoordinatesOfAxis(km9_Axis, tr, km2d);
             var kms = coords.Points;
 
             tr.Commit();
