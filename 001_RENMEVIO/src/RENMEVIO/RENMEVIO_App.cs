@@ -50,7 +50,7 @@ namespace RENMEVIO
             }
             UI.LabelingReactor.Initialize();
             UI.LabelingReactor.InitDrawingNewOrOpen();
-            var scalesConfigDbg = new DTM.Sevices.ScalesReader(RENMEVIO_Application.AppDataPath + @"Scales.cfg");
+            var scalesConfigDbg = new DTM.Services.ScalesReader(RENMEVIO_Application.AppDataPath + @"Scales.cfg");
             scalesConfigDbg.FileNotFound += ScalesConfigNotFound;
             DTM.Model.ScalesList.Scales = scalesConfigDbg.Scales;
 

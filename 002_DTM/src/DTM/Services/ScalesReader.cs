@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-namespace DTM.Sevices
+namespace DTM.Services
 {
         public class ScalesReader
         {
