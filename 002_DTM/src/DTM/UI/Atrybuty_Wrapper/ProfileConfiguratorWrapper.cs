@@ -521,9 +521,9 @@ namespace DTM.UI.Atrybuty_Wrapper
                 if (parts.Length == 2)
                 {
                     // Format: "1:N" -> value = 1 / N
-                    double denominator = double.Parse(parts[0].Trim());
-                    double numerator = double.Parse(parts[1].Trim());
-                    return denominator / numerator;
+                    double numerator = double.Parse(parts[0].Trim());
+                    double denominator = double.Parse(parts[1].Trim());
+                    return numerator / denominator;
                 }
             }
             catch
