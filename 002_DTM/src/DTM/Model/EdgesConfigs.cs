@@ -27,10 +27,10 @@ namespace DTM.Model
                 List<string> kwords = new List<string>();
                 foreach (var kv in configs)
                 {
-                    string layer = kv.Value.AsString("Keyword");
-                    if (!string.IsNullOrEmpty(layer))
+                    string kword = kv.Value.AsString("Keyword");
+                    if (!string.IsNullOrEmpty(kword))
                     {
-                        kwords.Add(layer);
+                        kwords.Add(kword);
                     }
                 }
                 return kwords;
@@ -57,22 +57,22 @@ namespace DTM.Model
         }
         public Config ConfigByKWord(string KWord)
         {
-            foreach (var key in configs.Values)
+            foreach (var config in configs.Values)
             {
-                if (key.AsString("Keyword") == KWord)
+                if (config.AsString("Keyword") == KWord)
                 {
-                    return key;
+                    return config;
                 }
             }
             return null;
         }
         public Config ConfigByLayer(string layer)
         {
-            foreach (var key in configs.Values)
+            foreach (var config in configs.Values)
             {
-                if(key.AsString("Layer").ToUpper() == layer.ToUpper())
+                if(config.AsString("Layer").ToUpper() == layer.ToUpper())
                 {
-                    return key;
+                    return config;
                 }
             }
             return null;
