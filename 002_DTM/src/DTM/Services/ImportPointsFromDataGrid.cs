@@ -53,9 +53,9 @@ namespace DTM.Services
         }
 
         object ValueOf(System.Windows.Forms.DataGridViewRow row, string header) {
-            var x_columnIdx = data.FindColumn(header);
-            if (x_columnIdx < 0) { return null; }
-            return row.Cells[x_columnIdx].Value;
+            var columnIdx = data.FindColumn(header);
+            if (columnIdx < 0) { return null; }
+            return row.Cells[columnIdx].Value;
         }
 
         double z(System.Windows.Forms.DataGridViewRow row) {
