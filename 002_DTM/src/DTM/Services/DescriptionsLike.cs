@@ -31,6 +31,6 @@ namespace DTM.Services
             }
         }
 
-        public List<IDescription> Descriptions => Items.Cast<IDTM_Item>().OfType<IDescription>().Where(d => DescRegex.IsMatch(d.Content)).ToList();
+        public List<IDescription> Descriptions => Items.OfType<IDescription>().Where(d => DescRegex.IsMatch(d.Content)).ToList();
     }
 }

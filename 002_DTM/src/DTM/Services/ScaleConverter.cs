@@ -25,7 +25,7 @@ namespace DTM.Services {
 
 		public static string ScaleToText(double scale) {
 			long nearest = 1;
-			long r = ((long)Math.Round((double)(1.0/scale/nearest))) * nearest;
+			long r = ((long)Math.Round(1.0/scale/nearest)) * nearest;
 			return string.Format("1:{0}", r);
 		}
 	}	// end class ScaleConverter
