@@ -13,8 +13,7 @@ namespace DTM.UI
 
         public static string Get(string ID)
         {
-            var t = new DTM_Texts();
-            return t.get(ID);
+            return new DTM_Texts().get(ID);
         }
 
         public string get(string ID)

@@ -639,8 +639,7 @@ namespace DTM.UI
 
         public virtual List<string> DescriptionAttributes(string block)
         {            
-            var list = new List<string> { "Nr", "H", "X", "Y" };
-            return list;
+            return new List<string> { "Nr", "H", "X", "Y" };
         }
 
         protected override void Dispose(bool disposing)

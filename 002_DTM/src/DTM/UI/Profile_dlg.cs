@@ -126,8 +126,7 @@ namespace DTM.UI
             get {
                 if (wrapper == null) {
 
-                    var profileConfig = Mem.Config;
-                    wrapper = new ProfileConfiguratorWrapper(null, profileConfig, Mem.ProfilItems, AttributesLabel);
+                    wrapper = new ProfileConfiguratorWrapper(null, Mem.Config, Mem.ProfilItems, AttributesLabel);
 
                     wrapper.PropertyGridRefresh += () => {
                         Attributes.Refresh();

@@ -226,7 +226,6 @@ namespace DTM.UI.Atrybuty_Wrapper
 
             if (Items != null)
             {
-                var itemList = Items.Items;
                 int index = 0;
                 foreach (IProfileItem item in Items.Items)
                 {
