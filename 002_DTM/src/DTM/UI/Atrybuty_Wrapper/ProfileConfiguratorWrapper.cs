@@ -226,7 +226,6 @@ namespace DTM.UI.Atrybuty_Wrapper
 
             if (Items != null)
             {
-                var itemList = Items.Items;
                 int index = 0;
                 foreach (IProfileItem item in Items.Items)
                 {
@@ -521,9 +520,9 @@ namespace DTM.UI.Atrybuty_Wrapper
                 if (parts.Length == 2)
                 {
                     // Format: "1:N" -> value = 1 / N
-                    double denominator = double.Parse(parts[0].Trim());
-                    double numerator = double.Parse(parts[1].Trim());
-                    return denominator / numerator;
+                    double numerator = double.Parse(parts[0].Trim());
+                    double denominator = double.Parse(parts[1].Trim());
+                    return numerator / denominator;
                 }
             }
             catch
