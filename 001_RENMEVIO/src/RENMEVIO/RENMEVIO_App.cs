@@ -50,9 +50,9 @@ namespace RENMEVIO
             }
             UI.LabelingReactor.Initialize();
             UI.LabelingReactor.InitDrawingNewOrOpen();
-            var scalesConfigDbg = new DTM.Sevices.ScalesReader(RENMEVIO_Application.AppDataPath + @"Scales.cfg");
-            scalesConfigDbg.FileNotFound += ScalesConfigNotFound;
-            DTM.Model.ScalesList.Scales = scalesConfigDbg.Scales;
+            var scalesReader = new DTM.Sevices.ScalesReader(RENMEVIO_Application.AppDataPath + @"Scales.cfg");
+            scalesReader.FileNotFound += ScalesConfigNotFound;
+            DTM.Model.ScalesList.Scales = scalesReader.Scales;
 
             UI.PointMoveReactor.Initialize();
             UI.Reactors.PointPasteReactor.Initialize();
