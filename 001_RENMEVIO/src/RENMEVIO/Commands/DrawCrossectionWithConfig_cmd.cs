@@ -302,9 +302,9 @@ namespace RENMEVIO.Commands
                 List<CrossectionDrawerByTemplate> sortedDrawers = DrawersSortedByKm(tr);
 
                 // grid dimensions (near-square)
-                int cols = (int)Math.Floor(Math.Sqrt(sortedDrawers.Count));
-                if (cols == 0) cols = 1;
-                int rows = (int)Math.Ceiling((double)sortedDrawers.Count / cols);
+                int rows = (int)Math.Floor(Math.Sqrt(sortedDrawers.Count));
+                if (rows == 0) rows = 1;
+                int cols = (int)Math.Ceiling((double)sortedDrawers.Count / rows);
 
                 // cache extents and spacing
                 List<DB.Extents3d> initialExtents = new List<DB.Extents3d>(sortedDrawers.Count);
@@ -319,8 +319,8 @@ namespace RENMEVIO.Commands
                 {
                     var drawer = sortedDrawers[i];
 
-                    int col = i / cols;
-                    int row = i % cols;
+                    int col = i / rows;
+                    int row = i % rows;
 
                     var target = new GE.Point3d(
                         firstMin.X + col * stepX,
