@@ -73,14 +73,14 @@ namespace RENMEVIO.Commands
         private IPoints_Provider SelectPointsBetween(Point3d px_1, Point3d px)
         {
             var vector =  px - px_1;
-            var tanDir = vector.GetPerpendicularVector() * 1.5;
+            var normalDir = vector.GetPerpendicularVector() * 1.5;
             Point3dCollection poligon = new Point3dCollection();
             poligon.Add(px_1);
-            poligon.Add(px_1 + tanDir);
-            poligon.Add(px + tanDir);
+            poligon.Add(px_1 + normalDir);
+            poligon.Add(px + normalDir);
             poligon.Add(px);
-            poligon.Add(px - tanDir);
-            poligon.Add(px_1 - tanDir);
+            poligon.Add(px - normalDir);
+            poligon.Add(px_1 - normalDir);
             ObjectIdCollection ids =  SSGet.ByCrossingPoligon(poligon);
 
             PointsList points = new PointsList();
