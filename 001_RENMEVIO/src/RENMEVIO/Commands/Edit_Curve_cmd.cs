@@ -53,7 +53,7 @@ namespace RENMEVIO.Commands
 
 				RENMEVIO_Entity axis = RENMEVIO_EntityFactory.Create(Axis.ObjectId, _tr.Tr, OpenMode.ForRead);
 
-				if (axis as RENMEVIO_Axis is RENMEVIO_Axis) pPtOptions.Keywords.Add(startKMKWord, startKMKWord);
+				if (axis is RENMEVIO_Axis) pPtOptions.Keywords.Add(startKMKWord, startKMKWord);
 				
 				_tr.CommitTransaction();
 
@@ -80,7 +80,7 @@ namespace RENMEVIO.Commands
 
 		void InitBasePoint(ObjectId obj)
 		{
-			SetBasePoint(null, (Axis as Curve).EndPoint);
+			SetBasePoint(null, Axis.EndPoint);
 		}
 	}
 
