@@ -104,13 +104,13 @@ namespace RENMEVIO.Commands
             get
             {
 
-                var axManager = config_dlg.ProfilItems.Axis as DTM.Model.ProfileItem;
-                if (axManager.Item is null) return ZwSoft.ZwCAD.DatabaseServices.ObjectId.Null;
+                var axisItem = config_dlg.ProfilItems.Axis as DTM.Model.ProfileItem;
+                if (axisItem.Item is null) return ZwSoft.ZwCAD.DatabaseServices.ObjectId.Null;
 
-                var TemplateItems = axManager.Item as System.Collections.Generic.List<object>;
-                if (TemplateItems.Count == 0) return ZwSoft.ZwCAD.DatabaseServices.ObjectId.Null;
+                var axisHandles = axisItem.Item as System.Collections.Generic.List<object>;
+                if (axisHandles.Count == 0) return ZwSoft.ZwCAD.DatabaseServices.ObjectId.Null;
 
-                return new ZWLibrary.ZWObjectId((string)TemplateItems[0]).Id;
+                return new ZWLibrary.ZWObjectId((string)axisHandles[0]).Id;
             }
         }
 
