@@ -238,8 +238,7 @@ namespace RENMEVIO.Commands
                 DTM.Model.Point? cross = CrossectionPoint(d, tr);
                 if(cross.HasValue)
                 {
-                    double km = kilometer.GetAt(cross.Value);
-                    dict[d] = km;
+                    dict[d] = kilometer.GetAt(cross.Value);
                 }
 
             });

@@ -143,8 +143,7 @@ namespace RENMEVIO.Commands
                     Atrybuty = Mem.Value.Atrybuty,
                 };
 
-                var descriptions = new RENMEVIO.Model.OnAxisDescriptions(SelectedAxis, tr);
-                drawer.Descriptions = descriptions;
+                drawer.Descriptions = new RENMEVIO.Model.OnAxisDescriptions(SelectedAxis, tr);
 
                 drawer.ProfileDrawn += AskForPosition;
 

@@ -138,14 +138,13 @@ namespace RENMEVIO.Commands
 		{
 			get
 			{
-				var opts = new PromptDoubleOptions(Texts.get("IDS_DrawAxis_BaseKm_promp"))
+				return new PromptDoubleOptions(Texts.get("IDS_DrawAxis_BaseKm_promp"))
 				{
 					AllowNegative = false,
 					UseDefaultValue = false,
 					AllowZero = true,
 					AllowNone = true
 				};
-				return opts;
 			}
 		}
 		

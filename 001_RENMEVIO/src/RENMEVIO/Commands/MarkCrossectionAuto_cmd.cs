@@ -169,8 +169,7 @@ namespace RENMEVIO.Commands
 
                 foreach (IDTM_Item item in crossectionDescriptions.Items)
                 {
-                    DTM.Model.Point position = ((RENMEVIO_Description)item).Position;
-                    points.Add(position);
+                    points.Add(((RENMEVIO_Description)item).Position);
                 }
 
                 return points;

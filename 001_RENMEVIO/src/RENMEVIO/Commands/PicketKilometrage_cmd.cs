@@ -110,9 +110,7 @@ namespace RENMEVIO.Commands
 						switch (item)
 						{
 							case Point p:
-								var labelProvider = new KilometrageLabelAtPoint(axis, p, 1);
-								var label = labelProvider.Text;
-								labelsByNr[p.Nr] = label;
+								labelsByNr[p.Nr] = new KilometrageLabelAtPoint(axis, p, 1).Text;
 								break;
 						}
 					}

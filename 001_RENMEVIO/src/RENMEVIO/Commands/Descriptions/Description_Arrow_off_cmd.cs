@@ -39,10 +39,8 @@ namespace RENMEVIO.Commands
 
         protected override void Update(MLeader mleader, Transaction tr)
         {
-            ObjectId arrow = Description_Arrow_off_cmd
+            mleader.ArrowSymbolId = Description_Arrow_off_cmd
                 .GetNoneArrowheadId(doc.Database);
-
-            mleader.ArrowSymbolId = arrow;
         }
 
         #endregion

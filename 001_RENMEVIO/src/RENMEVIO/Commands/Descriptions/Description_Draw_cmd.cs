@@ -33,13 +33,12 @@ namespace RENMEVIO.Commands
         {
             get
             {
-                var res = new PromptPointOptions(this.texts.get("IDS_PointToDescribe_prompt"))
+                return new PromptPointOptions(this.texts.get("IDS_PointToDescribe_prompt"))
                 {
                     AllowNone = true,
                     UseBasePoint = false,
                     AllowArbitraryInput = true
                 };
-                return res;
             }
         }
 
