@@ -59,13 +59,13 @@ namespace RENMEVIO.Commands
 		PromptStringOptions numPtOpts => new PromptStringOptions(texts.get("IDS_AddPoint_prompt"));
 		void SelectPointByNumber()
 		{
-			var pso = doc.Editor.GetString(numPtOpts);
+			var res = doc.Editor.GetString(numPtOpts);
 
-			if (pso.Status == PromptStatus.OK)
+			if (res.Status == PromptStatus.OK)
 			{
-				var descPt = new PointsRepo().Get(pso.StringResult); 
-				if (descPt != null)
-					PointSelected?.Invoke((Point)descPt);
+				var point = new PointsRepo().Get(res.StringResult); 
+				if (point != null)
+					PointSelected?.Invoke((Point)point);
 			}
 		}
 
