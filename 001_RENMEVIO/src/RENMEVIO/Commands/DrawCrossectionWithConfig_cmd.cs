@@ -238,8 +238,7 @@ namespace RENMEVIO.Commands
                 DTM.Model.Point? cross = CrossectionPoint(d, tr);
                 if(cross.HasValue)
                 {
-                    double km = kilometer.GetAt(cross.Value);
-                    dict[d] = km;
+                    dict[d] = kilometer.GetAt(cross.Value);
                 }
 
             });
@@ -302,9 +301,9 @@ namespace RENMEVIO.Commands
                 List<CrossectionDrawerByTemplate> sortedDrawers = DrawersSortedByKm(tr);
 
                 // grid dimensions (near-square)
-                int cols = (int)Math.Floor(Math.Sqrt(sortedDrawers.Count));
-                if (cols == 0) cols = 1;
-                int rows = (int)Math.Ceiling((double)sortedDrawers.Count / cols);
+                int rows = (int)Math.Floor(Math.Sqrt(sortedDrawers.Count));
+                if (rows == 0) rows = 1;
+                int cols = (int)Math.Ceiling((double)sortedDrawers.Count / rows);
 
                 // cache extents and spacing
                 List<DB.Extents3d> initialExtents = new List<DB.Extents3d>(sortedDrawers.Count);
@@ -319,8 +318,8 @@ namespace RENMEVIO.Commands
                 {
                     var drawer = sortedDrawers[i];
 
-                    int col = i / cols;
-                    int row = i % cols;
+                    int col = i / rows;
+                    int row = i % rows;
 
                     var target = new GE.Point3d(
                         firstMin.X + col * stepX,

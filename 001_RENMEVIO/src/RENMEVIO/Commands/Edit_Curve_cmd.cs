@@ -53,7 +53,7 @@ namespace RENMEVIO.Commands
 
 				RENMEVIO_Entity axis = RENMEVIO_EntityFactory.Create(Axis.ObjectId, _tr.Tr, OpenMode.ForRead);
 
-				if (axis as RENMEVIO_Axis is RENMEVIO_Axis) pPtOptions.Keywords.Add(startKMKWord, startKMKWord);
+				if (axis is RENMEVIO_Axis) pPtOptions.Keywords.Add(startKMKWord, startKMKWord);
 				
 				_tr.CommitTransaction();
 
@@ -80,7 +80,7 @@ namespace RENMEVIO.Commands
 
 		void InitBasePoint(ObjectId obj)
 		{
-			SetBasePoint(null, (Axis as Curve).EndPoint);
+			SetBasePoint(null, Axis.EndPoint);
 		}
 	}
 
@@ -138,14 +138,13 @@ namespace RENMEVIO.Commands
 		{
 			get
 			{
-				var opts = new PromptDoubleOptions(Texts.get("IDS_DrawAxis_BaseKm_promp"))
+				return new PromptDoubleOptions(Texts.get("IDS_DrawAxis_BaseKm_promp"))
 				{
 					AllowNegative = false,
 					UseDefaultValue = false,
 					AllowZero = true,
 					AllowNone = true
 				};
-				return opts;
 			}
 		}
 		
