@@ -109,7 +109,7 @@ namespace RENMEVIO.Commands
             int n = polygon.Count;
             const double epsilon = 1e-9;
 
-            // ✅ 1. Punkt na brzegu liczymy jako wewnętrzny
+            // Punkt na brzegu liczymy jako wewnętrzny
             for (int i = 0; i < n; i++)
             {
                 var a = polygon[i];
@@ -119,7 +119,7 @@ namespace RENMEVIO.Commands
                     return true;
             }
 
-            // ✅ 2. Klasyczny algorytm ray-casting
+            // Klasyczny algorytm ray-casting
             bool inside = false;
             for (int i = 0; i < n; i++)
             {
