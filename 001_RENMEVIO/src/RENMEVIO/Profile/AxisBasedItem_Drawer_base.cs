@@ -47,7 +47,7 @@ namespace RENMEVIO.Profile
                 List<Point> coords = AxisCoordinates;
 
                 var axis = new RENMEVIO_Axis(Axis, tr, OpenMode.ForRead);
-                double base_height = ((IElevationRangeReader)new ElevationWithBase(BaseLevel, axis)).Range.Item1;
+                double base_height = new ElevationWithBase(BaseLevel, axis).Range.Item1;
 
                 CoordinatesMover mover = new CoordinatesMover(0, -base_height * config.YFactor * 100);
                 return mover.Calculate(coords);

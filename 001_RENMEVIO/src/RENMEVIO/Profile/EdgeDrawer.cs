@@ -53,7 +53,7 @@ namespace RENMEVIO.Profile
         {
             get
             {
-                var Points = ((IPoints_Provider)new PointsOfEdgeByAxis(tr, KmCalc, Edge)).Points;
+                var Points = new PointsOfEdgeByAxis(tr, KmCalc, Edge).Points;
                 var Scaled = new CoordinatesScaler(config.XFactor*100, config.YFactor*100).Calculate(Points);
                 IElevationRangeReader bigY = new ElevationWithBase(BaseLevel, PointsRepo.ToList());
                 var atBottomY = new CoordinatesMover(0, -bigY.Range.Item1 * config.YFactor * 100).Calculate(Scaled);

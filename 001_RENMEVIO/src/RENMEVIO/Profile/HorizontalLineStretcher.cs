@@ -24,7 +24,7 @@ namespace RENMEVIO.Profile
         {
             get
             {
-                return new Extents3d?(this.Polyline.GeomExtents);
+                return this.Polyline.GeomExtents;
             }
         }
 

@@ -171,7 +171,7 @@ namespace RENMEVIO.Profile
 			var reference = new BlockReference(
                 new Point3d(0,0,0),
                 Definition.ObjectId);
-			var error = ((IBlockInserter)new BlockInserter(reference, Space, Tr)).Insert();
+			var error = new BlockInserter(reference, Space, Tr).Insert();
 			if( error != ErrorStatus.OK)
 			{
 				log.ErrorStatus(error);
@@ -254,7 +254,7 @@ namespace RENMEVIO.Profile
 		{
 			get
 			{
-			    if(((IDescriptionsProvider)new ProfileDescriptions(Descriptions)).Descriptions.Count == 0)
+			    if(new ProfileDescriptions(Descriptions).Descriptions.Count == 0)
                     return null;
                 var axisExtents = (Tr.GetObject(Axis, OpenMode.ForRead) as Entity).GeomExtents;
 				

@@ -22,7 +22,7 @@ namespace RENMEVIO.Services
             {
                 foreach (var objId in this.AllItems)
                 {
-                    var entity = RENMEVIO_EntityFactory.Create((ObjectId)objId, this.Tr);
+                    var entity = RENMEVIO_EntityFactory.Create(objId, this.Tr);
 
                     if (entity != null )
                     {

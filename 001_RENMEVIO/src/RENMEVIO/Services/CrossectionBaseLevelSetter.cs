@@ -130,7 +130,7 @@ namespace RENMEVIO.Services
                     var att = Tr.GetObject(item, OpenMode.ForRead) as AttributeReference;
                     if (att.Tag.Contains("SKALAPIONOWA"))
                     {
-                        return DTM.Services.ScaleConverter.ToScaleFactor((att as DBText).TextString);
+                        return DTM.Services.ScaleConverter.ToScaleFactor(att.TextString);
                     }
                 }
 

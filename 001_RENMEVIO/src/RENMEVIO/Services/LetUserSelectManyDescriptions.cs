@@ -36,9 +36,9 @@ namespace RENMEVIO.Services
 
                 foreach (var id in Selecteditems)
                 {
-                    if (RENMEVIO_EntityFactory.Create((ObjectId)id) is RENMEVIO_Description)
+                    if (RENMEVIO_EntityFactory.Create(id) is RENMEVIO_Description)
                     {
-                        DescriptionSelected?.Invoke(((ObjectId)id));
+                        DescriptionSelected?.Invoke(id);
                     }
                 }
                 return true;
