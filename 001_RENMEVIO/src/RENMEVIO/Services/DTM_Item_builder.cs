@@ -49,7 +49,7 @@ namespace RENMEVIO.Services
             var items = rb.GetEnumerator();
             while (items.MoveNext())
             {
-                if (items.Current.TypeCode == 1000)
+                if (items.Current.TypeCode == (short)DxfCode.ExtendedDataAsciiString)
                 {
                     if (items.Current.Value.ToString().Contains(ItemTag()))
                     {
@@ -69,7 +69,7 @@ namespace RENMEVIO.Services
                 var items = rb.GetEnumerator();
                 while (items.MoveNext())
                 {
-                    if (items.Current.TypeCode == 1000)
+                    if (items.Current.TypeCode == (short)DxfCode.ExtendedDataAsciiString)
                     {
                         var data = items.Current.Value.ToString();
                         if (data.StartsWith("ItemTag"))

@@ -24,7 +24,7 @@ namespace RENMEVIO.Services
             var pt = block.Position.ToDTMPoint();
             while (items.MoveNext())
             {
-                if (items.Current.TypeCode == 1000)
+                if (items.Current.TypeCode == (short)DxfCode.ExtendedDataAsciiString)
                 {
                     var data = items.Current.Value.ToString();
                     var bits = data.Split('=');
