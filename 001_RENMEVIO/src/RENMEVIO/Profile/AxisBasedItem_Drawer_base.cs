@@ -49,8 +49,7 @@ namespace RENMEVIO.Profile
                 var axis = new RENMEVIO_Axis(Axis, tr, OpenMode.ForRead);
                 double base_height = new ElevationWithBase(BaseLevel, axis).Range.Item1;
 
-                CoordinatesMover mover = new CoordinatesMover(0, -base_height * config.YFactor * 100);
-                return mover.Calculate(coords);
+                return new CoordinatesMover(0, -base_height * config.YFactor * 100).Calculate(coords);
             }
         }
     }

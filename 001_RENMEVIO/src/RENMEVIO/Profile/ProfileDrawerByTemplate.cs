@@ -113,8 +113,7 @@ namespace RENMEVIO.Profile
 
         private double CalMaxX()
         {
-            var axisOfCrossections = new CoordinatesOfAxis(Axis, Tr, KM_Calculator);
-            var pointsOfAxis = axisOfCrossections.Points;
+            var pointsOfAxis = new CoordinatesOfAxis(Axis, Tr, KM_Calculator).Points;
             var projected = new CoordinatesScaler(config.XFactor * 100, config.YFactor * 100).Calculate(pointsOfAxis);
             return projected.Last().X;
         }
@@ -170,8 +169,7 @@ namespace RENMEVIO.Profile
                 var edge = crv as RENMEVIO_Edge;
                 if (edge != null)
                 {
-                    var kind = edge.Kind;
-                    var config = edgesConfigs.Config(kind);
+                    var config = edgesConfigs.Config(edge.Kind);
                     var h = config == null ? "" : config.AsString("HLabel");
                     ed = new HLabelEdgeDrawer(id, EdgesKilometrage, Definition, Tr, cfg: this.config, log: this.log, dcfg: EdgeHLabelsCFG, h);
                 }
@@ -356,18 +354,15 @@ namespace RENMEVIO.Profile
                 var c = curve as RENMEVIO_CrossectionAxis;
                 if (c != null)
                 {
-                    var ax = c;
-                    return CreateDrawer(ax, format);
+                    return CreateDrawer(c, format);
                 }
 
                 var a = curve as RENMEVIO_Axis;
                 if (a != null)
                 {
-                    var ax = a;
-                    return CreateDrawer(ax, format);
+                    return CreateDrawer(a, format);
                 }
-                var cv = curve;
-                return CreateDrawer(cv, format);
+                return CreateDrawer(curve, format);
             }
             return null;
         }

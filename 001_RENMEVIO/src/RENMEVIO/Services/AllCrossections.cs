@@ -36,8 +36,7 @@ namespace RENMEVIO.Services
                         {
                             if (entity is RENMEVIO_CrossectionAxis csa)
                             {
-                                var d = Descriptions.GetClosest(csa.Points[csa.Points.Count / 2]);
-                                csa.Label = d.Text;
+                                csa.Label = Descriptions.GetClosest(csa.Points[csa.Points.Count / 2]).Text;
                                 _items.Add(entity);
                             }
 

@@ -30,16 +30,14 @@ namespace RENMEVIO.Services
             Blok.UpgradeOpen();
             if (!string.IsNullOrEmpty(LevelTag))
             {
-                var DBaseLevel = new RENMEVIO.Crossections.DeBaseLevelAttribute(new FixedEntityProvider(Blok), BaseLevel, Tr);
-                DBaseLevel.Decorate();
+                new RENMEVIO.Crossections.DeBaseLevelAttribute(new FixedEntityProvider(Blok), BaseLevel, Tr).Decorate();
             }
             Blok.RecordGraphicsModified(true);
         }
 
         private void Update(RENMEVIO_Entity dtm_item)
         {
-            RENMEVIO_Entity item = dtm_item;
-            switch (item)
+            switch (dtm_item)
             {
                 case RENMEVIO_CrossectionProfileLine il:
                 {

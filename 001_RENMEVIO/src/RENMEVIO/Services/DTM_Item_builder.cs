@@ -13,8 +13,7 @@ namespace RENMEVIO.Services
         internal virtual void Mark(Entity entity,Transaction tr)
         {
             if (entity is null) return;
-            var rb = data;
-            XData.Save(entity, rb, RENMEVIO_Application.Name,tr);
+            XData.Save(entity, data, RENMEVIO_Application.Name,tr);
         }
         protected virtual ResultBuffer data
         {

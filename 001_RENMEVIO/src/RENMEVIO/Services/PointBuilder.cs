@@ -35,8 +35,7 @@ namespace RENMEVIO.Services
                     }
                     else if (bits[0]=="H")
                     {
-                        var h = DoubleToString.FromString(bits[1]);
-                        pt.H = h;
+                        pt.H = DoubleToString.FromString(bits[1]);
                     }
                 }
             }

@@ -18,8 +18,7 @@ namespace RENMEVIO.Services
                     RENMEVIO_CrossectionFrameXAttribute ca = RENMEVIO_EntityFactory.Create(oid, tr, OpenMode.ForRead) as RENMEVIO_CrossectionFrameXAttribute;
                     if (ca != null)
                     {
-                        string text = (ca.entity as AttributeReference).TextString;
-                        Scale = ScaleConverter.ToScaleFactor(text);
+                        Scale = ScaleConverter.ToScaleFactor((ca.entity as AttributeReference).TextString);
                     }
                 }
                 tr.Dispose();

@@ -30,8 +30,7 @@ namespace RENMEVIO.Services
                 List<IDTM_Item> items = new List<IDTM_Item>();
                 foreach (ObjectId id in Entities)
                 {
-                    var entity = RENMEVIO_EntityFactory.Create(id, Tr);
-                    items.Add(entity);
+                    items.Add(RENMEVIO_EntityFactory.Create(id, Tr));
                 }
                 return items;
             }

@@ -21,8 +21,7 @@ namespace RENMEVIO.Services
         {
             get
             {
-                IPoints_Provider Pp = new CoordinatesOfAxis(Axis, Tr, KmCalculator);
-                var pp = Pp.Points;
+                var pp = new CoordinatesOfAxis(Axis, Tr, KmCalculator).Points;
                 double Min = pp.Min(point => point.Y);
                 double Max = pp.Max(point => point.Y);
                 return (Min, Max);

@@ -16,8 +16,7 @@ namespace RENMEVIO.Services.Descriptions
         {
             foreach (RENMEVIO_Description item in this.Items)
             {
-                MLeader mLeader = (Transaction.GetObject(item.entity.ObjectId, OpenMode.ForWrite) as MLeader);
-                Update(mLeader);
+                Update(Transaction.GetObject(item.entity.ObjectId, OpenMode.ForWrite) as MLeader);
             }
         }
 

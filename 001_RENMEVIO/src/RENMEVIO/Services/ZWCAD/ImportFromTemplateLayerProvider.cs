@@ -24,8 +24,7 @@ namespace RENMEVIO.Services.ZWCAD
             Name = layerName;
             if (!Layers.Has(Name, Tr))
             {
-                Database db = HostApplicationServices.WorkingDatabase;
-                if (Import(db, out ObjectId id) != ErrorStatus.OK)
+                if (Import(HostApplicationServices.WorkingDatabase, out ObjectId id) != ErrorStatus.OK)
                     return null;
             }
             return Layer.GetOrCreate(Name);
@@ -56,8 +55,7 @@ namespace RENMEVIO.Services.ZWCAD
                     ObjectIdCollection objIdCol = new ObjectIdCollection(new ObjectId[] { layer });
                     IdMapping mapping = new IdMapping();
                     existingBlocksDb.WblockCloneObjects(objIdCol, dwgdb.LayerTableId, mapping, DuplicateRecordCloning.Ignore, false);
-                    IdPair pair = mapping[layer];
-                    id = pair.Value;
+                    id = mapping[layer].Value;
                 }
                 return ErrorStatus.OK;
             }
