@@ -55,8 +55,8 @@ namespace RENMEVIO.Profile
             {
                 var Points = new PointsOfEdgeByAxis(tr, KmCalc, Edge).Points;
                 var Scaled = new CoordinatesScaler(config.XFactor*100, config.YFactor*100).Calculate(Points);
-                IElevationRangeReader bigY = new ElevationWithBase(BaseLevel, PointsRepo.ToList());
-                var atBottomY = new CoordinatesMover(0, -bigY.Range.Item1 * config.YFactor * 100).Calculate(Scaled);
+                IElevationRangeReader elevationRange = new ElevationWithBase(BaseLevel, PointsRepo.ToList());
+                var atBottomY = new CoordinatesMover(0, -elevationRange.Range.Item1 * config.YFactor * 100).Calculate(Scaled);
                 List<Point2d> result = new List<Point2d>();
                 atBottomY.ForEach(u => result.Add(new Point2d(u.X, u.Y)));
                 return result;

@@ -94,12 +94,12 @@ namespace RENMEVIO.Profile
             ItemDrawn?.Invoke(null, new ZWLibrary.EntityEventArgs(mtex, ref this.tr));
         }
 
-        public AttributeDefinition GetAttributeByPrompt(string v)
+        public AttributeDefinition GetAttributeByPrompt(string prompt)
         {
             foreach (ObjectId attributeId in BlockTableRecordExtender.GetAttributes(Definition, tr))
             {
                 AttributeDefinition attdef = tr.GetObject(attributeId, OpenMode.ForRead) as AttributeDefinition;
-                if (attdef.Prompt.ToUpper().Contains(v.ToUpper()))
+                if (attdef.Prompt.ToUpper().Contains(prompt.ToUpper()))
                 {
                     return attdef;
                 }

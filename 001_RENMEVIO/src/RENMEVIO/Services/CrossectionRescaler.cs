@@ -13,10 +13,10 @@ namespace RENMEVIO.Services
         double scaleFactor;
         double NewXScale;
 
-        public CrossectionRescaler(double s1, double s2, ObjectId reference,Transaction tr) : base (reference, tr)
+        public CrossectionRescaler(double baseScale, double targetScale, ObjectId reference,Transaction tr) : base (reference, tr)
         {
-            scaleFactor = s2 / s1;
-            NewXScale = s2;
+            scaleFactor = targetScale / baseScale;
+            NewXScale = targetScale;
         }
 
         internal override void Evalute()

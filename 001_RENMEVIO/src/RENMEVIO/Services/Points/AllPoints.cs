@@ -31,12 +31,12 @@ namespace RENMEVIO.Services.Points
             _points = new List<RENMEVIO_Point>();
 
             BlockTableRecord mSpace = Tr.GetObject(Blocks.ModelSpace(Tr), OpenMode.ForRead) as BlockTableRecord;
-            BlockTableRecordEnumerator bEnk = mSpace.GetEnumerator();
-            while (bEnk.MoveNext())
+            BlockTableRecordEnumerator enumerator = mSpace.GetEnumerator();
+            while (enumerator.MoveNext())
             {
-                if (bEnk.Current.ObjectClass == RXObject.GetClass(typeof(BlockReference)))
+                if (enumerator.Current.ObjectClass == RXObject.GetClass(typeof(BlockReference)))
                 {
-                    if (RENMEVIO_EntityFactory.Create(bEnk.Current, Tr) is RENMEVIO_Point point)
+                    if (RENMEVIO_EntityFactory.Create(enumerator.Current, Tr) is RENMEVIO_Point point)
                     {
                         _points.Add(point);
                     }
