@@ -30,16 +30,14 @@ namespace RENMEVIO.Services
             Blok.UpgradeOpen();
             if (!string.IsNullOrEmpty(LevelTag))
             {
-                var DBaseLevel = new RENMEVIO.Crossections.DeBaseLevelAttribute(new FixedEntityProvider(Blok), BaseLevel, Tr);
-                DBaseLevel.Decorate();
+                new RENMEVIO.Crossections.DeBaseLevelAttribute(new FixedEntityProvider(Blok), BaseLevel, Tr).Decorate();
             }
             Blok.RecordGraphicsModified(true);
         }
 
         private void Update(RENMEVIO_Entity dtm_item)
         {
-            RENMEVIO_Entity item = dtm_item;
-            switch (item)
+            switch (dtm_item)
             {
                 case RENMEVIO_CrossectionProfileLine il:
                 {
@@ -130,7 +128,7 @@ namespace RENMEVIO.Services
                     var att = Tr.GetObject(item, OpenMode.ForRead) as AttributeReference;
                     if (att.Tag.Contains("SKALAPIONOWA"))
                     {
-                        return DTM.Services.ScaleConverter.ToScaleFactor((att as DBText).TextString);
+                        return DTM.Services.ScaleConverter.ToScaleFactor(att.TextString);
                     }
                 }
 

@@ -13,8 +13,7 @@ namespace RENMEVIO.Services
         internal virtual void Mark(Entity entity,Transaction tr)
         {
             if (entity is null) return;
-            var rb = data;
-            XData.Save(entity, rb, RENMEVIO_Application.Name,tr);
+            XData.Save(entity, data, RENMEVIO_Application.Name,tr);
         }
         protected virtual ResultBuffer data
         {
@@ -49,7 +48,7 @@ namespace RENMEVIO.Services
             var items = rb.GetEnumerator();
             while (items.MoveNext())
             {
-                if (items.Current.TypeCode == 1000)
+                if (items.Current.TypeCode == (short)DxfCode.ExtendedDataAsciiString)
                 {
                     if (items.Current.Value.ToString().Contains(ItemTag()))
                     {
@@ -69,7 +68,7 @@ namespace RENMEVIO.Services
                 var items = rb.GetEnumerator();
                 while (items.MoveNext())
                 {
-                    if (items.Current.TypeCode == 1000)
+                    if (items.Current.TypeCode == (short)DxfCode.ExtendedDataAsciiString)
                     {
                         var data = items.Current.Value.ToString();
                         if (data.StartsWith("ItemTag"))

@@ -24,7 +24,7 @@ namespace RENMEVIO.Services
             var pt = block.Position.ToDTMPoint();
             while (items.MoveNext())
             {
-                if (items.Current.TypeCode == 1000)
+                if (items.Current.TypeCode == (short)DxfCode.ExtendedDataAsciiString)
                 {
                     var data = items.Current.Value.ToString();
                     var bits = data.Split('=');
@@ -35,8 +35,7 @@ namespace RENMEVIO.Services
                     }
                     else if (bits[0]=="H")
                     {
-                        var h = DoubleToString.FromString(bits[1]);
-                        pt.H = h;
+                        pt.H = DoubleToString.FromString(bits[1]);
                     }
                 }
             }
