@@ -64,7 +64,7 @@ namespace RENMEVIO.UI
 
             short pickBox = (short)Core.Application.GetSystemVariable("PICKBOX");
             Point2d pixelsPerUnits = this._e.Context.DrawContext.Viewport.GetNumPixelsInUnitSquare(point);
-            double offsetFactor = ((double)pickBox) / pixelsPerUnits.X;
+            double offsetFactor = pickBox / pixelsPerUnits.X;
 
             Vector3d vetor = new Vector3d(offsetFactor / 2, offsetFactor / 2, 0);
 

@@ -14,7 +14,7 @@ namespace RENMEVIO.UI
 
         public void Ask()
         {
-            var toForePromptElement = ((Library.ITextProvider)new DTM_Texts()).get("IDS_Select_EdgeType_prompt");
+            var toForePromptElement = new DTM_Texts().get("IDS_Select_EdgeType_prompt");
 
             string prompt = toForePromptElement + " [PRzedwale/Zawale/PÓłka]";
 
