@@ -37,8 +37,7 @@ namespace RENMEVIO.Crossections
                 return;
             }
             Frame = new BlockReference(Point3d.Origin, this.FrameDef.ObjectId);
-            var blockInserter = new BlockInserter(Frame, this.przekrojDef.ObjectId, tr);
-            this.es = blockInserter.Insert();
+            this.es = new BlockInserter(Frame, this.przekrojDef.ObjectId, tr).Insert();
         }
 
         private BlockTableRecord FrameDef {

@@ -27,17 +27,15 @@ namespace RENMEVIO.Crossections
             {
                 if (TraceAxis == null) return null;
 
-                var crossectionFinder = new CrossectionFinder(TraceAxis, CrossectionAxis);
-                return crossectionFinder.Crossection;
+                return new CrossectionFinder(TraceAxis, CrossectionAxis).Crossection;
             }
         }
 
         protected override string UpdateValue(string lastVal)
         {
             Math.Round(KM, MidpointRounding.AwayFromZero);
-            var stringValue = KM_Format.AsString(KM);
 
-                return lastVal.Replace(ValueRegex, stringValue);
+                return lastVal.Replace(ValueRegex, KM_Format.AsString(KM));
             
 
         }

@@ -24,8 +24,7 @@ namespace RENMEVIO.Crossections
         public override void Draw()
         {
             var coordinates = CoordinatesToDraw;
-            var x = new RENMEVIO_Axis(Axis, tr);
-            var axp = x.Points;
+            var axp = new RENMEVIO_Axis(Axis, tr).Points;
             for (int i = 0; i < coordinates.Count; i++)
             {
                 var km = KmCalculator.GetAt(axp[i]);

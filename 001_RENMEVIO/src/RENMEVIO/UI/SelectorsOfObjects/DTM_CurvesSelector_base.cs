@@ -73,13 +73,11 @@ namespace RENMEVIO.UI
         {
             get
             {
-                PromptSelectionOptions pso = new PromptSelectionOptions()
+                return new PromptSelectionOptions()
                 {
                     MessageForAdding = Prompt,
                     RejectObjectsOnLockedLayers = true
                 };
-
-                return pso;
             }
         }
 
