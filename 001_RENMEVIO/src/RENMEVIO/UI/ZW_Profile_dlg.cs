@@ -90,7 +90,7 @@ namespace RENMEVIO.UI
             EntitiesHighlighter hl = new EntitiesHighlighter(ItemsToHighLight);
             hl.Decorate();
             base.Hide();
-            DTM_CurvesSelector_base sel = new DTM_AxisOdEdgeSelector(base.Texts.get("IDS_Profile_SelectEdgeorAxis_prompt"));
+            DTM_CurvesSelector_base sel = new DTM_AxisOrEdgeSelector(base.Texts.get("IDS_Profile_SelectEdgeorAxis_prompt"));
             sel.Ask();
             base.Show();
             locker.UnDecorate();
@@ -192,7 +192,7 @@ namespace RENMEVIO.UI
                 base.RefreshContinuability();
             }
             base.Hide();
-            DTM_AxisOdEdgeSelector sel = new DTM_AxisOdEdgeSelector(base.Texts.get("IDS_AskForEdges_prompt"));
+            DTM_AxisOrEdgeSelector sel = new DTM_AxisOrEdgeSelector(base.Texts.get("IDS_AskForEdges_prompt"));
             sel.ValidCurveSelected += chooseEdgeAccordingwithProfile;
             sel.Ask();
             base.Show();

@@ -6,13 +6,13 @@ using ZwSoft.ZwCAD.EditorInput;
 
 namespace RENMEVIO.UI
 {
-    public class DTM_AxisOdEdgeSelector : DTM_CurvesSelector_base
+    public class DTM_AxisOrEdgeSelector : DTM_CurvesSelector_base
     {
         private string _prompt { get; }
 
         public override ObjectIdCollection Selected { get; set; }
 
-        public DTM_AxisOdEdgeSelector(string prompt)
+        public DTM_AxisOrEdgeSelector(string prompt)
         {
             _prompt = prompt;
         }
